@@ -1,0 +1,67 @@
+using UnityEngine;
+using UnityEngine.UI;
+using System.Collections;
+
+namespace SolneVo {
+	public class PushNotificationManager : MonoBehaviour {
+
+		public Transform notificationPanel;
+		public Vector3 hiddenPosition;
+		public Vector3 visiblePosition;
+		public float visibleTime;
+
+		private void Start() {
+			Pushwoosh.Instance.OnRegisteredForPushNotifications += onRegisteredForPushNotifications;
+			Pushwoosh.Instance.OnFailedToRegisteredForPushNotifications += onFailedToRegisteredForPushNotifications;
+			Pushwoosh.Instance.OnPushNotificationsReceived += onPushNotificationsReceived;
+			Pushwoosh.Instance.OnInitialized += OnPushwooshInitialized;
+			
+			notificationPanel.localPosition = hiddenPosition;
+		}
+
+		private void onRegisteredForPushNotifications(string token) {
+			SDK_Manager.Debug("Received token: " + token);
+		}
+
+		private void onFailedToRegisteredForPushNotifications(string error) {
+			SDK_Manager.Debug("Error ocurred while registering to push notifications: " + error);
+		}
+
+		private void OnPushwooshInitialized() {
+			SDK_Manager.Debug("Pushwoosh initialized");
+		}
+
+		private void onPushNotificationsReceived(string payload) {
+			SDK_Manager.Debug("Received push notificaiton: " + payload);
+
+			// Activate first: GetComponentInChildren skips inactive objects, so the Text lookup
+			// needs the panel active.
+			notificationPanel.gameObject.SetActive(true);
+			notificationPanel.GetComponentInChildren<Text>().text = payload;
+			StartCoroutine(ShowNotification());
+		}
+
+		private IEnumerator ShowNotification() {
+			float duration = 0.5f;
+			float startTime = Time.time;
+			while (!notificationPanel.localPosition.Equals(visiblePosition)) {
+				// Lerp clamps t to 1, so after 0.5 s the position equals visiblePosition exactly
+				// and the exact Equals check ends the loop.
+				notificationPanel.localPosition = Vector3.Lerp(hiddenPosition, visiblePosition, (Time.time - startTime) / duration);
+				yield return null;
+			}
+
+			// The panel holds at visiblePosition for visibleTime seconds of scaled game time.
+			yield return new WaitForSeconds(visibleTime);
+
+			startTime = Time.time;
+			while (!notificationPanel.localPosition.Equals(hiddenPosition)) {
+				notificationPanel.localPosition = Vector3.Lerp(visiblePosition, hiddenPosition, (Time.time - startTime) / duration);
+				yield return null;
+			}
+
+			// Hide only after the slide-out reaches hiddenPosition.
+			notificationPanel.gameObject.SetActive(false);
+		}
+	}
+}
