@@ -86,7 +86,7 @@ namespace SolneVo
 			CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.DeleteKey("referrer");
 			SDK_Manager.Instance.isLoggedIn = false;
 			SDK_Manager.Instance.sessionID = string.Empty;
-			MultiplayerManager.Instance.DisconnectSmartFox();
+			MultiplayerManager.Instance.DisconnectSmartFox(false);
 			TopBarScript.Instance.gameObject.SetActive(false);
 			BottomBarScript.Instance.gameObject.SetActive(false);
 			SDK_Manager.Instance.BranchLogout();

@@ -80,8 +80,8 @@ namespace SolneVo
 		public ISolneVoGame solneVoGame;
 
 		public LogLevel logLevel = LogLevel.DEBUG;
-		string serverName = "203.0.113.10";
-		int serverPort = 9933;
+		public string serverName = "203.0.113.10";
+		public int serverPort = 9933;
 		string loginErrorMessage = string.Empty;
 		string serverConnectionStatusMessage = string.Empty;
 

@@ -6,8 +6,6 @@ using System.Security.Cryptography.X509Certificates;
 using System.Linq;
 
 using CodeStage.AntiCheat.ObscuredTypes;
-using SolneVo.Battle;
-using SolneVo.AvatarSystem;
 
 using Random = UnityEngine.Random;
 

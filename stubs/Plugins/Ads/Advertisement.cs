@@ -1,0 +1,16 @@
+// Stand-in for the Unity Ads service (UnityEngine.Advertisements.Advertisement): showing an ad prints and counts it.
+using System;
+
+namespace UnityEngine.Advertisements
+{
+	public static class Advertisement
+	{
+		public static int shownCount;
+
+		public static void Show()
+		{
+			shownCount++;
+			Console.WriteLine("[Ad] shown");
+		}
+	}
+}

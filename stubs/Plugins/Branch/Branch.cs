@@ -1,0 +1,60 @@
+// Stand-in for the Branch deep-link / invite-link service: invite links are plain
+// solnevo://invite?<url-encoded params> URLs; the host opens one at start with OpenLink.
+using System;
+using System.Collections.Generic;
+
+public static class Branch
+{
+	public static Dictionary<string, string> openedLinkParams;
+
+	static string identity;
+
+	// Host-facing: the app was opened from this invite link.
+	public static void OpenLink(string url)
+	{
+		openedLinkParams = new Dictionary<string, string>();
+		int q = url.IndexOf('?');
+		if (q >= 0)
+		{
+			foreach (string pair in url.Substring(q + 1).Split(new[] { '&' }, StringSplitOptions.RemoveEmptyEntries))
+			{
+				int eq = pair.IndexOf('=');
+				string key = eq < 0 ? pair : pair.Substring(0, eq);
+				string value = eq < 0 ? "" : pair.Substring(eq + 1);
+				openedLinkParams[Uri.UnescapeDataString(key.Replace('+', ' '))] = Uri.UnescapeDataString(value.Replace('+', ' '));
+			}
+		}
+		Console.WriteLine("[Branch] opened link " + url);
+	}
+
+	public static void initSession(Action<Dictionary<string, string>> callback)
+	{
+		Dictionary<string, string> parameters = openedLinkParams != null ? new Dictionary<string, string>(openedLinkParams) : new Dictionary<string, string>();
+		Console.WriteLine("[Branch] session started with " + parameters.Count + " link params");
+		callback(parameters);
+	}
+
+	public static void getShortURL(Dictionary<string, string> parameters, Action<string> callback)
+	{
+		List<string> pairs = new List<string>();
+		foreach (KeyValuePair<string, string> p in parameters)
+		{
+			pairs.Add(Uri.EscapeDataString(p.Key) + "=" + Uri.EscapeDataString(p.Value ?? ""));
+		}
+		string url = "solnevo://invite?" + string.Join("&", pairs);
+		Console.WriteLine("[Branch] link " + url);
+		callback(url);
+	}
+
+	public static void setIdentity(string id)
+	{
+		identity = id;
+		Console.WriteLine("[Branch] identity " + identity);
+	}
+
+	public static void logout()
+	{
+		identity = null;
+		Console.WriteLine("[Branch] logout");
+	}
+}
