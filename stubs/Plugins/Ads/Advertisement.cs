@@ -1,6 +1,4 @@
 // Stand-in for the Unity Ads service (UnityEngine.Advertisements.Advertisement): showing an ad prints and counts it.
-using System;
-
 namespace UnityEngine.Advertisements
 {
 	public static class Advertisement
@@ -10,7 +8,7 @@ namespace UnityEngine.Advertisements
 		public static void Show()
 		{
 			shownCount++;
-			Console.WriteLine("[Ad] shown");
+			System.Console.WriteLine("[Ad] shown");
 		}
 	}
 }

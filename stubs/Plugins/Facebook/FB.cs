@@ -16,20 +16,15 @@ namespace Facebook.Unity
 		string RawResult { get; }
 	}
 
-	public interface ILoginResult : IResult
-	{
-	}
+	public interface ILoginResult : IResult { }
 
-	public interface IShareResult : IResult
-	{
-	}
+	public interface IShareResult : IResult { }
 
 	public static class FB
 	{
 		public static List<string> sharedLinks = new List<string>();
 
 		public static bool IsInitialized { get; private set; }
-
 		public static bool IsLoggedIn { get; private set; }
 
 		public static void Init(InitDelegate onInitComplete)
@@ -46,13 +41,13 @@ namespace Facebook.Unity
 			IsLoggedIn = true;
 			if (callback != null)
 			{
-				callback(new Result("{\"access_token\":\"" + Guid.NewGuid().ToString("N") + "\",\"permissions\":\"" + string.Join(",", permissions) + "\"}"));
+				callback(new Result("{\"access_token\":\"" + Guid.NewGuid().ToString("N") + "\"}"));
 			}
 		}
 
 		public static void ShareLink(Uri contentURL, string contentTitle, string contentDescription, Uri photoURL, FacebookDelegate<IShareResult> callback)
 		{
-			string line = contentURL + " | " + contentTitle + " | " + contentDescription;
+			string line = contentURL.OriginalString + " | " + contentTitle + " | " + contentDescription;
 			Console.WriteLine("[FB.ShareLink] " + line);
 			sharedLinks.Add(line);
 			if (callback != null)
@@ -69,9 +64,7 @@ namespace Facebook.Unity
 			}
 
 			public string Error { get { return null; } }
-
 			public bool Cancelled { get { return false; } }
-
 			public string RawResult { get; private set; }
 		}
 	}

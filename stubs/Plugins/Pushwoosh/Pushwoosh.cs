@@ -53,17 +53,14 @@ public class Pushwoosh
 				OnRegisteredForPushNotifications(Guid.NewGuid().ToString("N"));
 			}
 		}
-		while (true)
+		string[] received;
+		lock (payloads)
 		{
-			string payload;
-			lock (payloads)
-			{
-				if (payloads.Count == 0)
-				{
-					return;
-				}
-				payload = payloads.Dequeue();
-			}
+			received = payloads.ToArray();
+			payloads.Clear();
+		}
+		foreach (string payload in received)
+		{
 			if (OnPushNotificationsReceived != null)
 			{
 				OnPushNotificationsReceived(payload);

@@ -1,0 +1,493 @@
+// The host's part of the example: typed commands that do what a player's taps do, and `show`, which
+// prints what the player sees.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace SolneVo.Example
+{
+	public class Commands
+	{
+		readonly Scene scene;
+		public bool quit;
+
+		static readonly Stopwatch clock = Stopwatch.StartNew();
+		static double nextFrame;
+
+		public Commands(Scene scene)
+		{
+			this.scene = scene;
+		}
+
+		/// <summary>
+		/// One engine frame, paced to about 60 frames a second of real time.
+		/// </summary>
+		public static void Frame()
+		{
+			try
+			{
+				Engine.Tick();
+			}
+			catch (Exception e)
+			{
+				Console.WriteLine("ERROR: " + Inner(e));
+			}
+			nextFrame = Math.Max(nextFrame + 1000.0 / 60, clock.Elapsed.TotalMilliseconds - 100);
+			double wait = nextFrame - clock.Elapsed.TotalMilliseconds;
+			if (wait > 0)
+			{
+				Thread.Sleep((int)wait);
+			}
+		}
+
+		public void Run(string line)
+		{
+			Console.WriteLine("> " + line);
+			try
+			{
+				Execute(line.Trim());
+			}
+			catch (Exception e)
+			{
+				Console.WriteLine("ERROR: " + Inner(e));
+			}
+		}
+
+		static string Inner(Exception e)
+		{
+			while (e is TargetInvocationException && e.InnerException != null)
+			{
+				e = e.InnerException;
+			}
+			if (e is ArgumentException || e is FormatException || e is InvalidOperationException)
+			{
+				return e.Message;
+			}
+			// Where it broke: the first frame of the stack.
+			string where = (e.StackTrace ?? string.Empty).Trim().Split('\n')[0].Trim();
+			return e.GetType().Name + ": " + e.Message + " " + where;
+		}
+
+		void Execute(string line)
+		{
+			string[] parts = line.Split(new[] { ' ' }, 2);
+			string rest = parts.Length > 1 ? parts[1].Trim() : string.Empty;
+			string[] args = rest.Split(new[] { ' ' }, 2);
+			string arg = args.Length > 1 ? args[1] : string.Empty;
+			switch (parts[0])
+			{
+				case "show": Console.Write(Show()); break;
+				case "set": Set(args[0], arg); break;
+				case "toggle": Tap(FindActive<Toggle>(rest)); break;
+				case "call": Call(args[0], arg); break;
+				case "press": Press(FindActive<Button>(rest)); break;
+				case "escape": Input.PressKey(KeyCode.Escape); Frame(); break;
+				case "push": Pushwoosh.Instance.Deliver(rest); break;
+				case "wait": Until(float.Parse(rest), null); break;
+				case "waitfor": WaitFor(rest); break;
+				case "sid": ((SolneVoSettings)Single(typeof(SolneVoSettings))).ReceiveSid(rest); break;
+				case "game": Game(args[0], arg); break;
+				case "quit": quit = true; break;
+				default: throw new ArgumentException("unknown command " + parts[0]);
+			}
+		}
+
+		static bool Until(float seconds, Func<bool> done)
+		{
+			double end = clock.Elapsed.TotalMilliseconds + seconds * 1000;
+			while (clock.Elapsed.TotalMilliseconds < end)
+			{
+				if (done != null && done())
+				{
+					return true;
+				}
+				Frame();
+			}
+			return done != null && done();
+		}
+
+		void WaitFor(string rest)
+		{
+			// A last word that is a number is the timeout.
+			float timeout = 15;
+			int space = rest.LastIndexOf(' ');
+			if (space > 0 && float.TryParse(rest.Substring(space + 1), out timeout))
+			{
+				rest = rest.Substring(0, space);
+			}
+			else
+			{
+				timeout = 15;
+			}
+			if (!Until(timeout, () => Show().Contains(rest)))
+			{
+				Console.WriteLine("TIMEOUT waiting for " + rest);
+			}
+		}
+
+		void Game(string command, string arg)
+		{
+			GameScreen game = (GameScreen)Single(typeof(GameScreen));
+			string[] a = arg.Split(new[] { ' ' }, 2);
+			switch (command)
+			{
+				case "score": game.Score(int.Parse(arg)); break;
+				case "finish": game.Finish(int.Parse(arg)); break;
+				case "custom": game.Custom(a[0], a.Length > 1 ? a[1] : string.Empty); break;
+				case "status": game.Status((MatchResultStatus)Enum.Parse(typeof(MatchResultStatus), arg)); break;
+				case "surrender": game.Surrender(); break;
+				case "back": game.Back(); break;
+				default: throw new ArgumentException("unknown game command " + command);
+			}
+		}
+
+		/// <summary>
+		/// A tap on a toggle: it flips, unless it is on in a group that can't be switched off.
+		/// </summary>
+		static void Tap(Toggle toggle)
+		{
+			if (!(toggle.isOn && toggle.group != null && !toggle.group.allowSwitchOff))
+			{
+				toggle.isOn = !toggle.isOn;
+			}
+		}
+
+		static void Press(Button button)
+		{
+			if (!button.interactable)
+			{
+				throw new ArgumentException(button.name + " is not interactable");
+			}
+			button.onClick.Invoke();
+		}
+
+		#region show
+		public string Show()
+		{
+			StringBuilder sb = new StringBuilder();
+			MenuManager menus = MenuManager.Instance;
+			if (menus.background.activeInHierarchy)
+			{
+				Describe(menus.background, "background", sb);
+			}
+			if (menus.topBar.activeInHierarchy)
+			{
+				Describe(menus.topBar, "top bar", sb);
+			}
+			foreach (FieldInfo f in typeof(MenuManager).GetFields().Where(f => f.FieldType == typeof(Menu)))
+			{
+				Menu menu = (Menu)f.GetValue(menus);
+				if (menu != null && menu.gameObject.activeInHierarchy)
+				{
+					Describe(menu.gameObject, "screen " + menu.name, sb);
+				}
+			}
+			if (menus.bottomBar.activeInHierarchy)
+			{
+				Describe(menus.bottomBar, "bottom bar", sb);
+			}
+			foreach (Transform popup in Children(Alerts.Instance != null ? Alerts.Instance.transform : scene.All(typeof(Alerts))[0].transform))
+			{
+				if (popup.gameObject.activeInHierarchy)
+				{
+					Describe(popup.gameObject, "popup " + popup.name, sb);
+				}
+			}
+			if (SDK_Manager.Instance != null && SDK_Manager.Instance.loading.activeInHierarchy)
+			{
+				Describe(SDK_Manager.Instance.loading, "loading page", sb);
+			}
+			Transform panel = ((PushNotificationManager)Single(typeof(PushNotificationManager))).notificationPanel;
+			if (panel.gameObject.activeInHierarchy)
+			{
+				Describe(panel.gameObject, "push panel", sb);
+			}
+			return sb.ToString();
+		}
+
+		static IEnumerable<Transform> Children(Transform t)
+		{
+			for (int i = 0; i < t.childCount; i++)
+			{
+				yield return t.GetChild(i);
+			}
+		}
+
+		/// <summary>
+		/// A heading, then one line per visible object with a text, image, button, toggle, input
+		/// field or slider: its path below the heading's object and what it shows.
+		/// </summary>
+		static void Describe(GameObject root, string heading, StringBuilder sb)
+		{
+			sb.AppendLine(heading + ":");
+			Lines(root, string.Empty, sb);
+		}
+
+		static void Lines(GameObject go, string path, StringBuilder sb)
+		{
+			List<string> shown = new List<string>();
+			foreach (Component c in go.GetComponents<Component>())
+			{
+				if (c is Text && ((Text)c).enabled && !string.IsNullOrEmpty(((Text)c).text))
+				{
+					shown.Add("\"" + ((Text)c).text.Replace("\n", "\\n") + "\"");
+				}
+				else if (c is Image && ((Image)c).sprite != null)
+				{
+					shown.Add("[image " + ((Image)c).sprite.source + "]");
+				}
+				else if (c is Button)
+				{
+					shown.Add(((Button)c).interactable ? "[button]" : "[button, not interactable]");
+				}
+				else if (c is Toggle)
+				{
+					shown.Add(((Toggle)c).isOn ? "[toggle on]" : "[toggle off]");
+				}
+				else if (c is InputField)
+				{
+					shown.Add("[input \"" + ((InputField)c).text + "\"]");
+				}
+				else if (c is Slider)
+				{
+					shown.Add("[slider " + ((Slider)c).value.ToString("0.###") + "]");
+				}
+			}
+			if (shown.Count > 0)
+			{
+				sb.AppendLine("  " + (path.Length > 0 ? path : go.name) + " " + string.Join(" ", shown));
+			}
+			foreach (Transform child in Children(go.transform))
+			{
+				if (child.gameObject.activeSelf)
+				{
+					Lines(child.gameObject, (path.Length > 0 ? path + "/" : string.Empty) + child.name, sb);
+				}
+			}
+		}
+		#endregion
+
+		#region finding things
+		IEnumerable<GameObject> Objects()
+		{
+			return scene.All(typeof(Transform)).Select(t => t.gameObject);
+		}
+
+		/// <summary>
+		/// Matches an object name, or a path ending in it ("friends[0]/challengeButton").
+		/// </summary>
+		static bool Named(GameObject go, string name)
+		{
+			string[] names = name.Split('/');
+			Transform t = go.transform;
+			for (int i = names.Length - 1; i >= 0; i--, t = t.parent)
+			{
+				if (t == null || t.name != names[i])
+				{
+					return false;
+				}
+			}
+			return true;
+		}
+
+		T FindActive<T>(string name) where T : Component
+		{
+			List<T> found = Objects().Where(go => go.activeInHierarchy && Named(go, name))
+				.Select(go => go.GetComponent<T>()).Where(c => c != null).ToList();
+			if (found.Count != 1)
+			{
+				throw new ArgumentException(found.Count + " active " + typeof(T).Name + " objects named " + name);
+			}
+			return found[0];
+		}
+
+		/// <summary>
+		/// An object by name: under the given component first, then active ones, then any.
+		/// </summary>
+		GameObject FindObject(string name, Component near)
+		{
+			List<GameObject> found = Objects().Where(go => Named(go, name)).ToList();
+			if (near != null && found.Any(go => IsUnder(go, near.transform)))
+			{
+				found = found.Where(go => IsUnder(go, near.transform)).ToList();
+			}
+			if (found.Count > 1 && found.Any(go => go.activeInHierarchy))
+			{
+				found = found.Where(go => go.activeInHierarchy).ToList();
+			}
+			if (found.Count != 1)
+			{
+				throw new ArgumentException(found.Count + " objects named " + name);
+			}
+			return found[0];
+		}
+
+		static bool IsUnder(GameObject go, Transform parent)
+		{
+			for (Transform t = go.transform; t != null; t = t.parent)
+			{
+				if (t == parent)
+				{
+					return true;
+				}
+			}
+			return false;
+		}
+
+		static Type FindType(string name)
+		{
+			foreach (Assembly a in new[] { typeof(MenuManager).Assembly, typeof(Commands).Assembly, typeof(GameObject).Assembly })
+			{
+				Type t = a.GetTypes().FirstOrDefault(x => x.Name == name);
+				if (t != null)
+				{
+					return t;
+				}
+			}
+			throw new ArgumentException("no type " + name);
+		}
+
+		/// <summary>
+		/// The scene's only component of this type (inactive ones too); null when there is none.
+		/// </summary>
+		Component Single(Type type)
+		{
+			List<Component> found = scene.All(type);
+			if (found.Count > 1)
+			{
+				found = found.Where(c => c.GetType() == type).ToList();
+			}
+			if (found.Count > 1)
+			{
+				throw new ArgumentException(found.Count + " components " + type.Name + " in the scene; name one by its field");
+			}
+			return found.FirstOrDefault();
+		}
+
+		/// <summary>
+		/// "Type.field[index].field…" → the object it names, and the path's last word.
+		/// </summary>
+		object Resolve(string path, out string last, out Type type)
+		{
+			string[] words = path.Split('.');
+			if (words.Length < 2)
+			{
+				throw new ArgumentException("expected Type.member, got " + path);
+			}
+			type = FindType(words[0]);
+			object target = Single(type);
+			for (int i = 1; i < words.Length - 1; i++)
+			{
+				string name = words[i];
+				int index = -1;
+				int bracket = name.IndexOf('[');
+				if (bracket >= 0)
+				{
+					index = int.Parse(name.Substring(bracket + 1, name.IndexOf(']') - bracket - 1));
+					name = name.Substring(0, bracket);
+				}
+				target = Field(target.GetType(), name).GetValue(target);
+				if (index >= 0)
+				{
+					target = ((IList)target)[index];
+				}
+				type = target.GetType();
+			}
+			last = words[words.Length - 1];
+			return target;
+		}
+
+		static FieldInfo Field(Type type, string name)
+		{
+			for (Type t = type; t != null; t = t.BaseType)
+			{
+				FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+				if (f != null)
+				{
+					return f;
+				}
+			}
+			throw new ArgumentException(type.Name + " has no field " + name);
+		}
+		#endregion
+
+		#region set and call
+		void Set(string path, string text)
+		{
+			string name;
+			Type type;
+			object target = Resolve(path, out name, out type);
+			FieldInfo f = Field(type, name);
+			object value = f.GetValue(target);
+			if (value is InputField)
+			{
+				((InputField)value).text = text;
+			}
+			else
+			{
+				f.SetValue(target, Parse(text, f.FieldType, target as Component));
+			}
+		}
+
+		void Call(string path, string arg)
+		{
+			string name;
+			Type type;
+			object target = Resolve(path, out name, out type);
+			BindingFlags flags = BindingFlags.Public | BindingFlags.Static | (target != null ? BindingFlags.Instance : 0);
+			foreach (MethodInfo m in type.GetMethods(flags).Where(x => x.Name == name).OrderBy(x => x.GetParameters().Length))
+			{
+				ParameterInfo[] ps = m.GetParameters();
+				string[] words = arg.Length == 0 ? new string[0] : arg.Split(new[] { ' ' }, Math.Max(ps.Length, 1));
+				if (words.Length != ps.Length)
+				{
+					continue;
+				}
+				object[] values = new object[ps.Length];
+				for (int i = 0; i < ps.Length; i++)
+				{
+					values[i] = Parse(words[i], ps[i].ParameterType, target as Component);
+				}
+				object result = m.Invoke(m.IsStatic ? null : target, values);
+				if (m.ReturnType != typeof(void))
+				{
+					Console.WriteLine("= " + result);
+				}
+				return;
+			}
+			throw new ArgumentException(target == null && type.IsSubclassOf(typeof(Component))
+				? "no " + type.Name + " in the scene" : "no public " + type.Name + "." + name + " taking \"" + arg + "\"");
+		}
+
+		/// <summary>
+		/// An argument by its parameter's type; objects and components by object name.
+		/// </summary>
+		object Parse(string text, Type type, Component near)
+		{
+			if (type == typeof(string)) return text;
+			if (type == typeof(int)) return int.Parse(text);
+			if (type == typeof(float)) return float.Parse(text);
+			if (type == typeof(bool)) return bool.Parse(text);
+			if (type.IsEnum) return Enum.Parse(type, text, true);
+			if (type == typeof(GameObject)) return FindObject(text, near);
+			if (typeof(Component).IsAssignableFrom(type))
+			{
+				Component c = FindObject(text, near).GetComponents<Component>().FirstOrDefault(type.IsInstanceOfType);
+				if (c == null)
+				{
+					throw new ArgumentException(text + " has no " + type.Name);
+				}
+				return c;
+			}
+			throw new ArgumentException("can't pass a " + type.Name);
+		}
+		#endregion
+	}
+}

@@ -1,0 +1,15 @@
+using System;
+
+namespace SolneVo
+{
+	/// <summary>
+	/// Accepts the friend request that member_id sent to the member.
+	/// </summary>
+	public class AcceptFriendRequest : SolneVoRequest
+	{
+		public void Execute(string member_id, Action<bool, string> done)
+		{
+			Post<Reply>(r => done(r.error == "", r.error), "member_id", member_id);
+		}
+	}
+}

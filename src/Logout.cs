@@ -1,0 +1,22 @@
+using System;
+
+namespace SolneVo
+{
+	/// <summary>
+	/// Ends the session on the server. The session id is read when Execute is called.
+	/// </summary>
+	public class Logout : SolneVoRequest
+	{
+		public string error;
+
+		public void Execute(Action<Logout> done)
+		{
+			Post<Reply>(r =>
+			{
+				error = r.error;
+				if (done != null)
+					done(this);
+			});
+		}
+	}
+}
