@@ -115,21 +115,19 @@ namespace SolneVo.Example
 
 		void WaitFor(string rest)
 		{
-			// A last word that is a number is the timeout.
-			float timeout = 15;
+			// A last word that is a number is the timeout (15 s without).
+			float timeout;
 			int space = rest.LastIndexOf(' ');
-			if (space > 0 && float.TryParse(rest.Substring(space + 1), out timeout))
-			{
-				rest = rest.Substring(0, space);
-			}
-			else
+			if (space < 0 || !float.TryParse(rest.Substring(space + 1), out timeout))
 			{
 				timeout = 15;
+				space = rest.Length;
 			}
-			if (!Until(timeout, () => Show().Contains(rest)))
-			{
-				Console.WriteLine("TIMEOUT waiting for " + rest);
-			}
+			string text = rest.Substring(0, space);
+			// The screen that matched (or the last one) is printed, then the outcome.
+			bool found = Until(timeout, () => Show().Contains(text));
+			Console.Write(Show());
+			Console.WriteLine((found ? "FOUND " : "TIMEOUT waiting for ") + text);
 		}
 
 		void Game(string command, string arg)
@@ -193,7 +191,7 @@ namespace SolneVo.Example
 			{
 				Describe(menus.bottomBar, "bottom bar", sb);
 			}
-			foreach (Transform popup in Children(Alerts.Instance != null ? Alerts.Instance.transform : scene.All(typeof(Alerts))[0].transform))
+			foreach (Transform popup in Children(Single(typeof(Alerts)).transform))
 			{
 				if (popup.gameObject.activeInHierarchy)
 				{
@@ -260,9 +258,11 @@ namespace SolneVo.Example
 					shown.Add("[slider " + ((Slider)c).value.ToString("0.###") + "]");
 				}
 			}
-			if (shown.Count > 0)
+			// An object with nothing to show and no children (a marker such as "you" or
+			// "onlineStatus", an empty panel) is listed by its path alone.
+			if (shown.Count > 0 || go.transform.childCount == 0 && path.Length > 0)
 			{
-				sb.AppendLine("  " + (path.Length > 0 ? path : go.name) + " " + string.Join(" ", shown));
+				sb.AppendLine(("  " + (path.Length > 0 ? path : go.name) + " " + string.Join(" ", shown)).TrimEnd());
 			}
 			foreach (Transform child in Children(go.transform))
 			{
@@ -444,16 +444,21 @@ namespace SolneVo.Example
 			BindingFlags flags = BindingFlags.Public | BindingFlags.Static | (target != null ? BindingFlags.Instance : 0);
 			foreach (MethodInfo m in type.GetMethods(flags).Where(x => x.Name == name).OrderBy(x => x.GetParameters().Length))
 			{
+				// Callbacks (a popup's on-close action) are not typed: they are passed as null.
 				ParameterInfo[] ps = m.GetParameters();
-				string[] words = arg.Length == 0 ? new string[0] : arg.Split(new[] { ' ' }, Math.Max(ps.Length, 1));
-				if (words.Length != ps.Length)
+				int typed = ps.Count(p => !typeof(Delegate).IsAssignableFrom(p.ParameterType));
+				string[] words = arg.Length == 0 ? new string[0] : arg.Split(new[] { ' ' }, Math.Max(typed, 1));
+				if (words.Length != typed)
 				{
 					continue;
 				}
 				object[] values = new object[ps.Length];
-				for (int i = 0; i < ps.Length; i++)
+				for (int i = 0, w = 0; i < ps.Length; i++)
 				{
-					values[i] = Parse(words[i], ps[i].ParameterType, target as Component);
+					if (!typeof(Delegate).IsAssignableFrom(ps[i].ParameterType))
+					{
+						values[i] = Parse(words[w++], ps[i].ParameterType, target as Component);
+					}
 				}
 				object result = m.Invoke(m.IsStatic ? null : target, values);
 				if (m.ReturnType != typeof(void))

@@ -64,6 +64,8 @@ namespace SolneVo.Example
 			GameObject canvas = Root("Canvas");
 			GameObject sdkObject = Root("SDK");
 			MenuManager menus = managerObject.AddComponent<MenuManager>();
+			Scene scene = new Scene();
+			scene.roots = new[] { managerObject, canvas, sdkObject };
 
 			// Shared by every screen: the music source and the menus' clip.
 			AudioSource music = Child(canvas, "Music").AddComponent<AudioSource>();
@@ -107,12 +109,30 @@ namespace SolneVo.Example
 				Button(menus.main.gameObject, "SinglePlayButton", main.SinglePlay) };
 			main.loginButton = Button(menus.main.gameObject, "loginButton", main.Login).gameObject;
 
+			// Register: the invite box, then the form.
+			RegisterMenu register = (RegisterMenu)menus.register;
+			Place(scene, register, "congratulationsBox", "referrerText", "referrerNameText", "referrerImage");
+			Place(scene, register, "registerBox", "emailInput", "passwordInput", "passwordConfirmInput");
+
+			// Panels and popups hold their own widgets.
+			StoreMenu store = (StoreMenu)menus.store;
+			Place(scene, store, "main", "energyBar", "energyFilledButton", "matchPointsButton", "energyPointsButton");
+			Place(scene, store, "confirmationPopup", "confirmationMoneyBackground", "confirmationMoneyAmount", "confirmationText");
+			Place(scene, store, "congratulationsPopup", "congratulationsName", "congratulationsText");
+			Place(scene, menus.extendedMenu, "main", "logoutButton", "shareTheLoveBtn");
+			PlacedMenu placed = (PlacedMenu)menus.placed;
+			placed.smartMatchDisabled = new[] { Child(placed.gameObject, "competitor") };
+			Place(scene, placed, placed.smartMatchDisabled[0], "competitorPlace", "competitorName", "competitorScore", "competitorPic", "competitorFlag");
+
 			// Tiers: one button per prize, each starting a smart match.
 			foreach (int prize in new[] { 0, 1, 5, 10, 20 })
 			{
 				int p = prize;
 				Button(menus.tiers.gameObject, "Prize" + p, () => MultiplayerManager.Instance.OnSmartChallenge(p));
 			}
+
+			Button(menus.tiers.gameObject, "Back", () => menus.tiers.SwitchTo(menus.main));
+			Button(menus.singlePlayerEnd.gameObject, "Back", () => menus.singlePlayerEnd.SwitchTo(menus.main));
 
 			// Friends: tabs dispatched on their names, rows inside their tabs, search-by options.
 			FriendsMenu friends = (FriendsMenu)menus.friends;
@@ -148,10 +168,10 @@ namespace SolneVo.Example
 				Toggle(rankTabs, name, name == "Friends", t => rankings.OpenSubMenu(t.gameObject));
 			}
 			rankings.prefabs = Slots<PlayerRankPrefab>(rankings.gameObject, "prefabs", 10);
-			rankings.sprites = Sprites("rank", 10);
+			rankings.sprites = Sprites("rank", 10, 1);
 
 			ExtendedMenu extended = (ExtendedMenu)menus.extendedMenu;
-			extended.backgrounds = Sprites("theme", 4);
+			extended.backgrounds = Sprites("theme", 4, 0);
 			extended.background = background;
 
 			// Loading page: ExtendedMenu's themes also set its sprite.
@@ -162,7 +182,6 @@ namespace SolneVo.Example
 			loadingPage.rotationSpeed = 180;
 			loadingPage.closeButton = Button(loadingObject, "closeButton", () => loadingObject.SetActive(false)).gameObject;
 
-			PlacedMenu placed = (PlacedMenu)menus.placed;
 			placed.playAgainButton = Button(placed.gameObject, "playAgainButton", placed.OnPlayAgain).gameObject;
 			placed.adButton = Button(placed.gameObject, "adButton", placed.ShowAd).gameObject;
 
@@ -177,7 +196,9 @@ namespace SolneVo.Example
 			topBar.extended = Toggle(topGroup, "Extended", false, topBar.SelectedMenu);
 			topBar.notifications = Toggle(topGroup, "Notifications", false, topBar.SelectedMenu);
 			menus.topBar = topBarObject;
+			topBarObject.SetActive(false);
 			GameObject bottomBarObject = Child(canvas, "BottomBar");
+			bottomBarObject.SetActive(false);
 			bottomBarObject.AddComponent<BottomBarScript>();
 			menus.bottomBar = bottomBarObject;
 
@@ -235,9 +256,6 @@ namespace SolneVo.Example
 			GameObject details = Child(menus.notifications.gameObject, "DetailedMatchResult");
 			details.SetActive(false);
 			DetailedMatchResult detailedMatchResult = details.AddComponent<DetailedMatchResult>();
-			Button(details, "sendFriendRequestBtn", detailedMatchResult.SendFriendRequest);
-			Button(details, "rematchBtn", detailedMatchResult.Rematch);
-			Button(details, "closeButton", detailedMatchResult.Close);
 
 			// The SDK object: the start class, settings, managers and every request component.
 			SDK_Manager sdk = sdkObject.AddComponent<SDK_Manager>();
@@ -275,8 +293,6 @@ namespace SolneVo.Example
 			push.hiddenPosition = new Vector3(0, -300, 0);
 			push.visibleTime = 3;
 
-			Scene scene = new Scene();
-			scene.roots = new[] { managerObject, canvas, sdkObject };
 			foreach (GameObject root in scene.roots)
 			{
 				foreach (Component c in root.GetComponentsInChildren<Component>(true))
@@ -285,58 +301,14 @@ namespace SolneVo.Example
 				}
 			}
 
-			// Buttons the scene's prefabs wire to their handlers.
-			foreach (FriendScript row in (FriendScript[])Get(friends, "friends"))
-			{
-				OnClick(row.challengeButton, row.OfflineChallenge);
-				OnClick(row.sendFriendRequestBtn, row.SendFriendRequest);
-			}
-			foreach (FriendScript row in (FriendScript[])Get(lobby, "friends"))
-			{
-				OnClick(row.challengeButton, row.Challenge);
-			}
-			foreach (FriendRequestButton row in scene.All(typeof(FriendRequestButton)))
-			{
-				row.incoming[0].name = "Accept";
-				row.incoming[1].name = "Decline";
-				row.outgoing[0].name = "Cancel";
-				OnClick(row.incoming[0], row.Accept);
-				OnClick(row.incoming[1], row.Decline);
-				OnClick(row.outgoing[0], row.Cancel);
-			}
-			foreach (ChallengeRequestButton row in scene.All(typeof(ChallengeRequestButton)))
-			{
-				OnClick(row.acceptBtn, row.AcceptChallenge);
-				OnClick(row.refuseBtn, row.RefuseChallenge);
-				OnClick(row.cancelBtn, row.CancelChallenge);
-				OnClick(row.playBtn, row.PlayChallenge);
-			}
-			foreach (MatchResult row in scene.All(typeof(MatchResult)))
-			{
-				OnClick(row.friendRequest, row.SendFriendRequest);
-				OnClick(row.rematchButton, row.Rematch);
-				Button(row.gameObject, "MoreDetails", row.MoreDetails);
-			}
-			foreach (PlayerRankPrefab row in scene.All(typeof(PlayerRankPrefab)))
-			{
-				OnClick(row.challengeButton, row.OfflineChallenge);
-			}
-			StoreMenu store = (StoreMenu)menus.store;
-			OnClick(store.energyFilledButton, store.AddEnergy);
-			OnClick(store.matchPointsButton, store.OpenMatchPointsOptions);
-			foreach (int amount in new[] { 10, 20, 30, 50 })
-			{
-				int a = amount;
-				Button(store.matchPoints, "Buy" + a, () => store.BuyMatchPoints(a));
-			}
-			Button(store.confirmationPopup, "Confirm", store.ConfirmPurchase);
+			// Buttons the scene wires to handlers (rows and the rest are reached with "call").
 			InputField password = Child(store.passwordPopup, "Password").AddComponent<InputField>();
 			Button(store.passwordPopup, "Pay", () => store.GetPassword(password));
 			OnClick(extended.logoutButton, extended.Logout);
+			OnClick(extended.shareTheLoveBtn, () => extended.Open(extended.shareTheLove));
 			LoginMenu login = (LoginMenu)menus.login;
 			Button(login.gameObject, "Login", login.OnLogin);
 			Button(login.gameObject, "Back", login.OnBack);
-			RegisterMenu register = (RegisterMenu)menus.register;
 			Button(register.registerBox, "Register", register.OnRegister);
 			Button(register.congratulationsBox, "Next", register.OnNext);
 
@@ -386,6 +358,23 @@ namespace SolneVo.Example
 			return button;
 		}
 
+		/// <summary>
+		/// Puts a component's widgets (by field name) inside one of its panels (a field or an object).
+		/// </summary>
+		static void Place(Scene scene, Component c, object panel, params string[] fields)
+		{
+			GameObject inside = panel as GameObject;
+			if (inside == null)
+			{
+				inside = Child(c.gameObject, (string)panel);
+				Set(c, (string)panel, inside);
+			}
+			foreach (string field in fields)
+			{
+				Set(c, field, Make(scene, Field(c.GetType(), field).FieldType, field, inside));
+			}
+		}
+
 		static void OnClick(GameObject go, UnityEngine.Events.UnityAction onClick)
 		{
 			(go.GetComponent<Button>() ?? go.AddComponent<Button>()).onClick.AddListener(onClick);
@@ -412,12 +401,12 @@ namespace SolneVo.Example
 			return slots;
 		}
 
-		static Sprite[] Sprites(string name, int count)
+		static Sprite[] Sprites(string name, int count, int first)
 		{
 			Sprite[] sprites = new Sprite[count];
 			for (int i = 0; i < count; i++)
 			{
-				sprites[i] = (Sprite)Asset(typeof(Sprite), name + i);
+				sprites[i] = (Sprite)Asset(typeof(Sprite), name + (first + i));
 			}
 			return sprites;
 		}

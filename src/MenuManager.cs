@@ -76,6 +76,7 @@ namespace SolneVo
             menusWithoutBars.Add(login);
             menusWithoutBars.Add(register);
             
+            if (activeMenu == main) activeMenu = null;
             SwitchTo(main);
 
         }

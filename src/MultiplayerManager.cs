@@ -884,6 +884,7 @@ namespace SolneVo
 			if (playerFinishedGame == false) {
 				playerFinishedGame = finished;
 				if (RealTimeMatch) {
+					_PlayerScore = score;
 					List<UserVariable> vars = new List<UserVariable> {
 						new SFSUserVariable ("type", "update"), new SFSUserVariable ("score", score), new SFSUserVariable ("finished", finished)
 					};

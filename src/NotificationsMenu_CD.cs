@@ -85,7 +85,7 @@ namespace SolneVo
 					friendRequestRows[i].gameObject.SetActive(false);
 					if (i < requests.Length)
 					{
-						friendRequestRows[i].Init(requests[i]);
+						friendRequestRows[i].Init(requests[i], true);
 					}
 				}
 				UpdateNotificationsCount();

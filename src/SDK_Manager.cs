@@ -51,7 +51,10 @@ namespace SolneVo
 		void Awake()
 		{
 			Instance = this;
-			settings = GetComponent<SolneVoSettings>();
+			if (settings == null)
+			{
+				settings = GetComponent<SolneVoSettings>();
+			}
 		}
 
 		void Start()
