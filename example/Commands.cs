@@ -88,12 +88,14 @@ namespace SolneVo.Example
 				case "toggle": Tap(FindActive<Toggle>(rest)); break;
 				case "call": Call(args[0], arg); break;
 				case "press": Press(FindActive<Button>(rest)); break;
+				case "click": Click(FindActive<Transform>(rest).gameObject); break;
 				case "escape": Input.PressKey(KeyCode.Escape); Frame(); break;
 				case "push": Pushwoosh.Instance.Deliver(rest); break;
 				case "wait": Until(float.Parse(rest), null); break;
 				case "waitfor": WaitFor(rest); break;
 				case "sid": ((SolneVoSettings)Single(typeof(SolneVoSettings))).ReceiveSid(rest); break;
 				case "game": Game(args[0], arg); break;
+				case "speedhack": Time.clockRate = float.Parse(rest); break;
 				case "quit": quit = true; break;
 				default: throw new ArgumentException("unknown command " + parts[0]);
 			}
@@ -164,6 +166,22 @@ namespace SolneVo.Example
 				throw new ArgumentException(button.name + " is not interactable");
 			}
 			button.onClick.Invoke();
+		}
+
+		/// <summary>
+		/// A tap on an object whose scripts take the click as the message "OnClick" (as SendMessage
+		/// does: every script on the object with that method, private ones too).
+		/// </summary>
+		static void Click(GameObject go)
+		{
+			foreach (MonoBehaviour c in go.GetComponents<MonoBehaviour>())
+			{
+				MethodInfo m = c.GetType().GetMethod("OnClick", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+				if (m != null)
+				{
+					m.Invoke(c, null);
+				}
+			}
 		}
 
 		#region show
@@ -257,6 +275,11 @@ namespace SolneVo.Example
 				{
 					shown.Add("[slider " + ((Slider)c).value.ToString("0.###") + "]");
 				}
+			}
+			// A turned object (the loading page's spinning image) shows its angle.
+			if (go.transform.localEulerAngles.z != 0)
+			{
+				shown.Add("[turned " + go.transform.localEulerAngles.z.ToString("0") + "]");
 			}
 			// An object with nothing to show and no children (a marker such as "you" or
 			// "onlineStatus", an empty panel) is listed by its path alone.
@@ -421,6 +444,12 @@ namespace SolneVo.Example
 		#region set and call
 		void Set(string path, string text)
 		{
+			// An input field that no component holds (the store's password box) is typed into by its name.
+			if (!path.Contains("."))
+			{
+				FindActive<InputField>(path).text = text;
+				return;
+			}
 			string name;
 			Type type;
 			object target = Resolve(path, out name, out type);

@@ -108,6 +108,8 @@ namespace SolneVo.Example
 				Button(menus.main.gameObject, "TiersButton", main.GoToTiers),
 				Button(menus.main.gameObject, "SinglePlayButton", main.SinglePlay) };
 			main.loginButton = Button(menus.main.gameObject, "loginButton", main.Login).gameObject;
+			// A clickable object that loads a level (its click arrives as the message "OnClick").
+			Child(menus.main.gameObject, "LevelButton").AddComponent<LevelLoader>().level = "Level1";
 
 			// Register: the invite box, then the form.
 			RegisterMenu register = (RegisterMenu)menus.register;
@@ -282,7 +284,7 @@ namespace SolneVo.Example
 			settings.allowESP = true;
 			multiplayer.serverName = o.sfsHost;
 			multiplayer.serverPort = o.sfsPort;
-			multiplayer.pingTime = 2;
+			multiplayer.pingTime = 60;
 			multiplayer.maxAllowedLag = 1000;
 
 			// The push panel slides in from below with its Text child.
@@ -311,6 +313,12 @@ namespace SolneVo.Example
 			Button(login.gameObject, "Back", login.OnBack);
 			Button(register.registerBox, "Register", register.OnRegister);
 			Button(register.congratulationsBox, "Next", register.OnNext);
+			OnClick(((Button)Get(friends, "nextButton")).gameObject, friends.NextPage);
+			OnClick(((Button)Get(friends, "previousButton")).gameObject, friends.PreviousPage);
+			OnClick(((Button)Get(lobby, "nextButton")).gameObject, () => lobby.ChangePage(true));
+			OnClick(((Button)Get(lobby, "previousButton")).gameObject, () => lobby.ChangePage(false));
+			OnClick(notifications.nextButton.gameObject, notifications.NextPage);
+			OnClick(notifications.previousButton.gameObject, notifications.PreviousPage);
 
 			// Texts the scene sets in the Inspector.
 			((Text)Get(friends, "dropMenu")).text = "PUBLIC DISPLAY NAME";

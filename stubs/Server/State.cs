@@ -139,7 +139,7 @@ class State
 					return new
 					{
 						error = "",
-						requests = requests.Where(r => (r.from == me && !r.cancelled && r.fromScore < 0) || (r.to == me && r.status != 3 && r.toScore < 0))
+						requests = requests.Where(r => (r.from == me && !r.cancelled && r.fromScore < 0) || (r.to == me && !r.cancelled && r.status != 3 && r.toScore < 0))
 							.OrderByDescending(r => r.order).Select(ChallengeJson).ToArray()
 					};
 				case "ChallengeTournamentReject": return Reject(m, Int(f, "request_id"));

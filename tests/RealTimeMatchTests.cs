@@ -1,0 +1,247 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net.Sockets;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace SolneVo.Tests
+{
+	public class RealTimeMatchTests
+	{
+		// Members in "The Lobby" without a host: bare SmartFox logins, kept till the server ends.
+		static readonly List<TcpClient> present = new List<TcpClient>();
+
+		static void InLobby(StubServer server, params int[] ids)
+		{
+			foreach (int id in ids)
+			{
+				TcpClient c = new TcpClient("127.0.0.1", server.sfsPort);
+				StreamWriter w = new StreamWriter(c.GetStream()) { AutoFlush = true };
+				w.WriteLine("{\"t\":\"login\",\"user\":\"" + id + "\",\"zone\":\"SolneVo\"}");
+				w.WriteLine("{\"t\":\"join\",\"room\":\"The Lobby\"}");
+				present.Add(c);
+			}
+		}
+
+		// Each ping re-sends the user variables and the SDK re-reads a stale "type" (a "reset" frees a
+		// busy host): a long ping keeps the checks exact.
+		static Host Player(StubServer server, string name, string options = "")
+		{
+			Host h = new Host(server, null, options);
+			h.LogIn(name);
+			h.Do("set MultiplayerManager.pingTime 600");
+			return h;
+		}
+
+		static void Challenge(Host from, Host to, string id, string name, string prize, string shown)
+		{
+			from.Do("call LobbyMenu.ChallengeFriend " + id + " " + name);
+			if (prize != null)
+			{
+				from.Expect("OnlinePrize20");
+				from.Do("press OnlinePrize" + prize);
+			}
+			from.Expect("Challenge sent to " + name);
+			to.Expect(shown);
+		}
+
+		static void Accept(Host inviter, Host invitee)
+		{
+			invitee.Do("press Accept");
+			inviter.Expect("Playing");
+			invitee.Expect("Playing");
+		}
+
+		// The n-th status goes out once the host's own "start" updates are back (one resets "finished").
+		static void Declare(Host h, string status, int n)
+		{
+			h.Do("game custom sync " + n);
+			h.Printed("PM:c_u\n", n);
+			h.Do("game status " + status);
+		}
+
+		[Fact]
+		public void LobbyShowsOnlineFriendsInPagesAndRefreshes()
+		{
+			using (StubServer server = new StubServer())
+			using (Host alice = Player(server, "alice"))
+			{
+				InLobby(server, 12);
+				alice.Do("call MainMenu.GoToLobby");
+				alice.Expect("No online friends found");
+				InLobby(server, 4, 5, 6, 7, 8);
+				// Five friends: the refresh fills four slots and a second page.
+				alice.Expect("nextButton [button]");
+				alice.Do("set LobbyMenu.refreshRate 600", "call LobbyMenu.Refresh");
+				string screen = alice.Expect("friends[3]/nameText");
+				Assert.Contains("nextButton [button]", screen);
+				Assert.Contains("previousButton [button, not interactable]", screen);
+				alice.Do("press nextButton");
+				screen = alice.Show();
+				Assert.Contains("friends[0]/nameText", screen);
+				Assert.DoesNotContain("friends[1]/nameText", screen);
+				Assert.Contains("previousButton [button]", screen);
+				alice.Do("press previousButton");
+				alice.Expect("friends[3]/nameText");
+				alice.Do("call LobbyMenu.Help");
+				alice.Expect("helpPopUp");
+
+				alice.Do("set LobbyMenu.refreshRate 1", "call LobbyMenu.ExtremeRefresh");
+				alice.Printed("Disconnecting from SmartFox");
+				alice.Printed("Joined room The Lobby", 2);
+				alice.Expect("friends[3]/nameText");
+			}
+		}
+
+		[Fact]
+		public void ChallengeRefusedCancelledModifiedThenPlayedWonAndTied()
+		{
+			using (StubServer server = new StubServer())
+			using (Host alice = Player(server, "alice", "--untimed"))
+			using (Host bob = Player(server, "bob", "--untimed"))
+			{
+				alice.Do("call MainMenu.GoToLobby");
+				alice.Expect("Bob Baker");
+				alice.Do("call LobbyMenu.friends[0].Challenge", "press OnlinePrize5");
+				alice.Expect("Challenge sent to Bob Baker");
+				bob.Expect("Alice Archer challenges you to a $5 match!");
+				bob.Expect("avatar/1.png]");
+				bob.Do("press Refuse");
+				alice.Expect("Bob Baker declined your challenge");
+
+				alice.Do("press OK");
+				Challenge(alice, bob, "2", "Bob Baker", "1", "a $1 match!");
+				alice.Do("press CancelRequest");
+				bob.Printed("PM:Cancel Challenge");
+				Assert.DoesNotContain("requestReceivedPopup", bob.Show());
+
+				Challenge(alice, bob, "2", "Bob Baker", "1", "a $1 match!");
+				bob.Do("press Modify", "press OnlinePrize5");
+				alice.Expect("Bob Baker challenges you to a $5 match!");
+				Accept(bob, alice);
+				bob.Printed("Creating room C2");
+				alice.Printed("Joined room C2");
+				string[] ids = new[] { alice, bob }.Select(h =>
+				{
+					h.Do("call MultiplayerManager.get_TournamentID");
+					return Regex.Match(h.Expect("Playing"), "\n= (\\S+)").Groups[1].Value
+						+ Regex.Match(h.Output, "seed \\d+").Value;
+				}).ToArray();
+				Assert.Equal(ids[0], ids[1]);
+
+				alice.Do("game score 3", "game custom combo 4");
+				bob.Printed("RealTimeUpdate 3");
+				bob.Printed("CustomUpdate {\"combo\":4}");
+				alice.Do("game finish 5");
+				bob.Do("game finish 2");
+				Assert.Contains("Reward Points: 250", alice.Expect("Cash Won: $5.00"));
+				Assert.Contains("playerPlace [image secondPlaceSprite]", bob.Expect("competitorScore \"5\""));
+				alice.Expect("cashText \"$45\"");
+				bob.Printed("Joined room The Lobby", 2);
+
+				bob.Do("press playAgainButton", "press OnlinePrize0");
+				alice.Expect("Bob Baker challenges you to a Practice match!");
+				Accept(bob, alice);
+				alice.Do("game finish 4");
+				bob.Do("game finish 4");
+				alice.Expect("Tie!\\nFee Refunded");
+				bob.Expect("Tie!\\nFee Refunded");
+			}
+		}
+
+		[Fact]
+		public void RegionOneBusyLagAndShortTimedMatch()
+		{
+			using (StubServer server = new StubServer())
+			using (Host alice = Player(server, "alice"))
+			using (Host bob = Player(server, "bob"))
+			using (Host carol = Player(server, "carol"))
+			{
+				Challenge(carol, alice, "1", "Alice Archer", null, "Carol Chen challenges you to a Practice match!");
+				bob.Do("call LobbyMenu.ChallengeFriend 1 Alice Archer", "press OnlinePrize1");
+				bob.Expect("Alice Archer can't receive your challenge right now");
+				alice.Do("press Refuse");
+				carol.Expect("Alice Archer declined your challenge");
+				alice.Do("call LobbyMenu.ChallengeFriend 3 Carol Chen", "press OnlinePrize5");
+				alice.Expect("Carol Chen can't receive your challenge right now");
+
+				alice.Do("press OK");
+				bob.Do("press OK", "set MultiplayerManager.maxAllowedLag -1");
+				Challenge(alice, bob, "2", "Bob Baker", "1", "a $1 match!");
+				bob.Do("press Accept");
+				bob.Expect("high lag value.\\nIt's not recommended to play");
+				alice.Expect("Bob Baker has a high lag value");
+
+				alice.Do("press OK");
+				bob.Do("press OK", "set MultiplayerManager.maxAllowedLag 1000");
+				Challenge(alice, bob, "2", "Bob Baker", "0", "a Practice match!");
+				Accept(alice, bob);
+				alice.Do("game finish 5");
+				bob.Do("game finish 2");
+				alice.Expect("Error happened!\\nFee Refunded");
+				bob.Expect("Error happened!\\nFee Refunded");
+				alice.Expect("freePointsText \"10\"");
+			}
+		}
+
+		[Fact]
+		public void PauseQuitForfeitsAndSpeedHackLoses()
+		{
+			using (StubServer server = new StubServer())
+			using (Host alice = Player(server, "alice"))
+			using (Host bob = Player(server, "bob"))
+			{
+				Challenge(alice, bob, "2", "Bob Baker", "1", "a $1 match!");
+				Accept(alice, bob);
+				alice.Do("escape");
+				alice.Expect("pausePopup");
+				alice.Do("press Continue", "game score 2");
+				Assert.DoesNotContain("pausePopup", alice.Show());
+				bob.Do("game score 1");
+				alice.Printed("RealTimeUpdate 1");
+				alice.Do("escape", "press Quit");
+				alice.Expect("Forfeit!");
+				bob.Expect("The other player forfeit the game so you win!\\nCash Won: $1.00");
+
+				bob.Printed("Joined room The Lobby", 2);
+				bob.Do("press playAgainButton", "press OnlinePrize0");
+				alice.Expect("a Practice match!");
+				Accept(bob, alice);
+				alice.Do("speedhack 4");
+				alice.Expect("Speed Hack detected! You lost!");
+				bob.Expect("Competitor used Speed Hack so you win!");
+			}
+		}
+
+		[Fact]
+		public void NonScoreMatchEndsByTheDeclaredStatus()
+		{
+			using (StubServer server = new StubServer())
+			using (Host alice = Player(server, "alice", "--non-score"))
+			using (Host bob = Player(server, "bob", "--non-score"))
+			{
+				Challenge(alice, bob, "2", "Bob Baker", "5", "a $5 match!");
+				Accept(alice, bob);
+				Declare(bob, "CompetitorWon", 1);
+				alice.Printed("PM:I confirm loss");
+				Assert.Contains("place [image firstPlaceSprite]", alice.Expect("Cash Won: $5.00"));
+				bob.Expect("playerPlace [image secondPlaceSprite]");
+				alice.Expect("cashText \"$45\"");
+
+				string[] statuses = { "PlayerWon", "Draw", "Error" };
+				string[] results = { "Practice Won!", "Draw! Fee Refunded.", "Error happened!" };
+				for (int i = 0; i < 3; i++)
+				{
+					alice.Printed("Joined room The Lobby", 2 + i);
+					alice.Do("press playAgainButton", "press OnlinePrize" + (i == 1 ? "1" : "0"));
+					bob.Expect("Alice Archer challenges you");
+					Accept(alice, bob);
+					Declare(alice, statuses[i], i + 1);
+					alice.Expect(results[i]);
+				}
+				bob.Expect("Error happened!\\nFee Refunded");
+			}
+		}
+	}
+}
