@@ -200,6 +200,14 @@ namespace SolneVo.Tests
 			Printed("Joined room The Lobby");
 		}
 
+		/// <summary>
+		/// Waits until the app closed itself.
+		/// </summary>
+		public void Exited()
+		{
+			Assert.True(process.WaitForExit(20000), "The host did not quit:\n" + Output);
+		}
+
 		public void Dispose()
 		{
 			try

@@ -116,5 +116,28 @@ namespace SolneVo.Tests
 				}
 			}
 		}
+
+		[Fact]
+		public void TopBarSwitchesScreensAndEscapeOnTheMainMenuAsksBeforeQuitting()
+		{
+			using (StubServer server = new StubServer())
+			using (Host host = new Host(server))
+			{
+				host.LogIn("alice");
+				host.Do("toggle Store");
+				host.Expect("screen StoreMenu");
+				host.Do("toggle Friends");
+				Assert.DoesNotContain("screen StoreMenu", host.Expect("screen FriendsMenu"));
+				host.Do("toggle Play");
+				host.Expect("screen MainMenu");
+
+				host.Do("escape");
+				host.Expect("Are you sure you want to quit?");
+				host.Do("press No");
+				Assert.DoesNotContain("Are you sure", host.Show());
+				host.Do("escape", "press Yes");
+				host.Exited();
+			}
+		}
 	}
 }
