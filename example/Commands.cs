@@ -416,7 +416,7 @@ namespace SolneVo.Example
 					index = int.Parse(name.Substring(bracket + 1, name.IndexOf(']') - bracket - 1));
 					name = name.Substring(0, bracket);
 				}
-				target = Field(target.GetType(), name).GetValue(target);
+				target = Scene.Field(target.GetType(), name).GetValue(target);
 				if (index >= 0)
 				{
 					target = ((IList)target)[index];
@@ -425,19 +425,6 @@ namespace SolneVo.Example
 			}
 			last = words[words.Length - 1];
 			return target;
-		}
-
-		static FieldInfo Field(Type type, string name)
-		{
-			for (Type t = type; t != null; t = t.BaseType)
-			{
-				FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-				if (f != null)
-				{
-					return f;
-				}
-			}
-			throw new ArgumentException(type.Name + " has no field " + name);
 		}
 		#endregion
 
@@ -453,7 +440,7 @@ namespace SolneVo.Example
 			string name;
 			Type type;
 			object target = Resolve(path, out name, out type);
-			FieldInfo f = Field(type, name);
+			FieldInfo f = Scene.Field(type, name);
 			object value = f.GetValue(target);
 			if (value is InputField)
 			{

@@ -536,17 +536,17 @@ namespace SolneVo.Example
 			return null;
 		}
 
-		static FieldInfo Field(Type type, string name)
+		internal static FieldInfo Field(Type type, string name)
 		{
 			for (Type t = type; t != null; t = t.BaseType)
 			{
-				FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+				FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
 				if (f != null)
 				{
 					return f;
 				}
 			}
-			return null;
+			throw new ArgumentException(type.Name + " has no field " + name);
 		}
 
 		public static object Get(object target, string field)

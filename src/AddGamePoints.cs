@@ -9,11 +9,7 @@ namespace SolneVo
 	{
 		public void Execute(string type, int amount, Action<bool, string> done)
 		{
-			Post<Reply>(r =>
-			{
-				if (done != null)
-					done(r.error == "", r.error);
-			}, "type", type, "amount", amount);
+			Post<Reply>(r => done(r.error == "", r.error), "type", type, "amount", amount);
 		}
 	}
 }

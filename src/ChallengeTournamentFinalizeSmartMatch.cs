@@ -16,7 +16,7 @@ namespace SolneVo
 
 		public void Execute(int score, int rewardPoints, string tournamentID, Action<bool, string, string> done)
 		{
-			Post<Result>(r => done(r.error == "", r.winner ?? "", r.error), "score", score, "reward_points", rewardPoints, "tournament_id", tournamentID);
+			Post<Result>(r => done(r.error == "", r.winner, r.error), "score", score, "reward_points", rewardPoints, "tournament_id", tournamentID);
 		}
 	}
 }

@@ -17,7 +17,7 @@ namespace SolneVo
 
 		public void Execute(int page, int pageSize, Action<History[], int, string> done)
 		{
-			Post<Result>(r => done(r.history ?? new History[0], r.next, r.error), "page", page, "page_size", pageSize);
+			Post<Result>(r => done(r.history, r.next, r.error), "page", page, "page_size", pageSize);
 		}
 	}
 }

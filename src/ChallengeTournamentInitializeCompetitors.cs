@@ -16,7 +16,7 @@ namespace SolneVo
 
 		public void Execute(int prize, int[] competitors, Action<bool, string, string> done)
 		{
-			Post<Result>(r => done(r.error == "", r.tournament_id, r.error), "prize", prize, "competitors", Join(competitors));
+			Post<Result>(r => done(r.error == "", r.tournament_id, r.error), "prize", prize, "competitors", string.Join(",", competitors));
 		}
 	}
 }

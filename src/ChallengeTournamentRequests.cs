@@ -15,7 +15,7 @@ namespace SolneVo
 
 		public void Execute(Action<ChallengeRequest[], string> done)
 		{
-			Post<Result>(r => done(r.requests ?? new ChallengeRequest[0], r.error));
+			Post<Result>(r => done(r.requests, r.error));
 		}
 	}
 }

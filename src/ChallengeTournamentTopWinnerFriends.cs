@@ -15,7 +15,7 @@ namespace SolneVo
 
 		public void Execute(int count, Action<PlayerRank[], string> done)
 		{
-			Post<Result>(r => done(r.ranks ?? new PlayerRank[0], r.error), "count", count);
+			Post<Result>(r => done(r.ranks, r.error), "count", count);
 		}
 	}
 }

@@ -10,8 +10,8 @@ namespace SolneVo
 	{
 		public void Execute(int score, int rewardPoints, int[] competitors, int[] competitorScores, int[] competitorRewardPoints, string tournamentID, Action<bool, string> done)
 		{
-			Post<Reply>(r => done(r.error == "", r.error), "score", score, "reward_points", rewardPoints, "competitors", Join(competitors),
-				"competitor_scores", Join(competitorScores), "competitor_reward_points", Join(competitorRewardPoints), "tournament_id", tournamentID);
+			Post<Reply>(r => done(r.error == "", r.error), "score", score, "reward_points", rewardPoints, "competitors", string.Join(",", competitors),
+				"competitor_scores", string.Join(",", competitorScores), "competitor_reward_points", string.Join(",", competitorRewardPoints), "tournament_id", tournamentID);
 		}
 	}
 }

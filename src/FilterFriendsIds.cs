@@ -23,7 +23,7 @@ namespace SolneVo
 				error = r.error;
 				result = r;
 				done(this);
-			}, "ids", Join(ids));
+			}, "ids", string.Join(",", ids));
 		}
 	}
 }

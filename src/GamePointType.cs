@@ -5,7 +5,6 @@ namespace SolneVo
 	/// </summary>
 	public enum GamePointType
 	{
-		FreePlayPoints,
-		MatchPoints
+		FreePlayPoints
 	}
 }

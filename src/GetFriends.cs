@@ -18,7 +18,7 @@ namespace SolneVo
 
 		public void Execute(int page, int pageSize, Action<bool, string, Friend[], int> done)
 		{
-			Post<Result>(r => done(r.error == "", r.error == "" ? r.total.ToString() : r.error, r.friends ?? new Friend[0], r.next_friends),
+			Post<Result>(r => done(r.error == "", r.error == "" ? r.total.ToString() : r.error, r.friends, r.next_friends),
 				"page", page, "page_size", pageSize);
 		}
 	}

@@ -15,7 +15,7 @@ namespace SolneVo
 
 		public void Execute(Action<bool, FriendRequest[], string> done)
 		{
-			Post<Result>(r => done(r.error == "", r.requests ?? new FriendRequest[0], r.error));
+			Post<Result>(r => done(r.error == "", r.requests, r.error));
 		}
 	}
 }

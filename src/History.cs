@@ -6,7 +6,6 @@ namespace SolneVo
 	[System.Serializable]
 	public class History
 	{
-		public int id;
 		public string prize;
 		public string score;
 		public int won;

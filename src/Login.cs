@@ -29,7 +29,7 @@ namespace SolneVo
 					SDK_Manager.Instance.memberID = r.member_id;
 				}
 				done(this);
-			}, "username", SDK_Manager.Instance.userName ?? "", "password", pass ?? "");
+			}, "username", SDK_Manager.Instance.userName, "password", pass);
 		}
 	}
 }

@@ -7,13 +7,10 @@ namespace SolneVo
 	/// </summary>
 	public class Logout : SolneVoRequest
 	{
-		public string error;
-
 		public void Execute(Action<Logout> done)
 		{
 			Post<Reply>(r =>
 			{
-				error = r.error;
 				if (done != null)
 					done(this);
 			});

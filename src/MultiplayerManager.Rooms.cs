@@ -1,4 +1,3 @@
-using UnityEngine;
 using Sfs2X.Core;
 using Sfs2X.Entities;
 using Sfs2X.Entities.Data;
@@ -16,8 +15,8 @@ namespace SolneVo
 		void OnRoomCreated(BaseEvent evt)
 		{
 			// Every room added to the zone is announced; count only our own
-			Room room = (Room)evt.Params["room"];
-			if (room.GetVariable("owner") != null && ((UserVariable)room.GetVariable("owner")).GetIntValue().Equals(SDK_Manager.Instance.memberID))
+			UserVariable owner = (UserVariable)((Room)evt.Params["room"]).GetVariable("owner");
+			if (owner != null && owner.GetIntValue() == SDK_Manager.Instance.memberID)
 			{
 				createdRooms++;
 			}

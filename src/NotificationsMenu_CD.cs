@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
@@ -62,14 +63,7 @@ namespace SolneVo
 					return;
 				}
 				challengeRequests = new List<ChallengeRequest>(requests);
-				for (int i = 0; i < challengeRows.Length; i++)
-				{
-					challengeRows[i].gameObject.SetActive(false);
-					if (i < requests.Length)
-					{
-						challengeRows[i].Set(requests[i]);
-					}
-				}
+				ShowRows(challengeRows, requests, (row, request) => row.Set(request));
 				UpdateNotificationsCount();
 			});
 			sdk.GetComponent<GetFriendRequests>().Execute((success, requests, error) =>
@@ -80,14 +74,7 @@ namespace SolneVo
 					return;
 				}
 				friendRequests = new List<FriendRequest>(requests);
-				for (int i = 0; i < friendRequestRows.Length; i++)
-				{
-					friendRequestRows[i].gameObject.SetActive(false);
-					if (i < requests.Length)
-					{
-						friendRequestRows[i].Init(requests[i], true);
-					}
-				}
+				ShowRows(friendRequestRows, requests, (row, request) => row.Init(request, true));
 				UpdateNotificationsCount();
 			});
 		}
@@ -105,17 +92,23 @@ namespace SolneVo
 				}
 				currentPage = page;
 				nextPage = next;
-				for (int i = 0; i < historyRows.Length; i++)
-				{
-					historyRows[i].gameObject.SetActive(false);
-					if (i < history.Length)
-					{
-						historyRows[i].Init(history[i]);
-					}
-				}
+				ShowRows(historyRows, history, (row, match) => row.Init(match));
 				nextButton.interactable = nextPage > 0;
 				previousButton.interactable = currentPage > 1;
 			});
+		}
+
+		// Filling a row shows it
+		static void ShowRows<TRow, TItem>(TRow[] rows, TItem[] items, Action<TRow, TItem> fill) where TRow : Component
+		{
+			for (int i = 0; i < rows.Length; i++)
+			{
+				rows[i].gameObject.SetActive(false);
+				if (i < items.Length)
+				{
+					fill(rows[i], items[i]);
+				}
+			}
 		}
 
 		public void NextPage()

@@ -3,7 +3,7 @@ using System;
 namespace SolneVo
 {
 	/// <summary>
-	/// The logged-in member's public name, username, e-mail, avatar and flag URLs.
+	/// The logged-in member's public name, username, avatar and flag URLs.
 	/// </summary>
 	public class PlayerInformation : SolneVoRequest
 	{
@@ -13,7 +13,6 @@ namespace SolneVo
 			public int member_id;
 			public string name = "";
 			public string username = "";
-			public string email = "";
 			public string avatar_image = "";
 			public string country_flag = "";
 		}

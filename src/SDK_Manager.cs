@@ -114,16 +114,11 @@ namespace SolneVo
 			CheckRegion();
 		}
 
-		public void CheckRegion()
-		{
-			CheckRegion(null);
-		}
-
 		/// <summary>
 		/// Region first, then (with a session) the member is validated and loaded; a refused
 		/// session ends on the login screen with the server's error.
 		/// </summary>
-		void CheckRegion(Action then)
+		public void CheckRegion(Action then = null)
 		{
 			loading.SetActive(true);
 			GetComponent<GetRegion>().Execute(req =>
@@ -181,12 +176,7 @@ namespace SolneVo
 		/// <summary>
 		/// Reloads the member's name, avatar and flag; updatePoints also refreshes the bottom bar.
 		/// </summary>
-		public void GetPlayerInformation(bool updatePoints)
-		{
-			GetPlayerInformation(updatePoints, null);
-		}
-
-		void GetPlayerInformation(bool updatePoints, Action<string> done)
+		public void GetPlayerInformation(bool updatePoints, Action<string> done = null)
 		{
 			GetComponent<PlayerInformation>().Execute(req =>
 			{

@@ -31,8 +31,8 @@ namespace SolneVo
 
 		public void Execute(string key, By by, int pageSize, int page, IsFriend isFriend, Action<bool, string, Friend[], int> done)
 		{
-			Post<Result>(r => done(r.error == "", r.error, r.friends ?? new Friend[0], r.next_friends),
-				"key", key ?? "", "by", by, "page_size", pageSize, "page", page, "is_friend", isFriend);
+			Post<Result>(r => done(r.error == "", r.error, r.friends, r.next_friends),
+				"key", key, "by", by, "page_size", pageSize, "page", page, "is_friend", isFriend);
 		}
 	}
 }

@@ -49,16 +49,7 @@ namespace SolneVo
 				if (reply.error == null)
 					reply.error = "";
 			}
-			if (done != null)
-				done(reply);
-		}
-
-		/// <summary>
-		/// Lists are posted as comma-separated text.
-		/// </summary>
-		protected static string Join<T>(T[] values)
-		{
-			return values == null ? "" : string.Join(",", values);
+			done(reply);
 		}
 	}
 }

@@ -7,17 +7,17 @@
 //   typed value  {"n": name, "t": "i"|"b"|"s", "v": value}  (variables and SFSObject entries; the server passes
 //                them through untouched)
 //   user         {"id", "name", "vars": [typed value]}
-//   room info    {"id", "name", "max" (0 = no limit), "count", "vars": [typed value], "users": [user] (join only)}
+//   room info    {"id", "name", "count", "vars": [typed value], "users": [user] (join only)}
 // client -> server
-//   login {user, password, zone}   logout {}   setVars {vars}   join {room: id or name, leave: id|null}
-//   leave {room: id}   create {name, max, vars, autoJoin, leave: id|null}   pm {to: user id, message, data}
+//   login {user, zone}   logout {}   setVars {vars}   join {room: name, leave: id|null}
+//   leave {room: id}   create {name, max (0 = no limit), vars, autoJoin, leave: id|null}   pm {to: user id, message, data}
 //   ping {at}   (allowed before login; everything else but login needs a login)
 // server -> client
 //   login {user, zone, rooms: [room info]}   loginError {errorMessage}   logout {}
-//   roomAdd {room: info} (whole zone)   roomRemove {room: id} (whole zone)   roomCreateError {errorMessage}
+//   roomAdd {room: info} (whole zone)   roomRemove {room: id} (whole zone)   roomCreationError {errorMessage}
 //   roomJoin {room: info with users} (joiner)   roomJoinError {errorMessage}
 //   userEnter {room: id, user} (others in the room)   userExit {room: id, user: id} (whole room, leaver included)
-//   userVars {user, changed: [names]} (everyone sharing a room with the user, and the user)
+//   userVars {user} (everyone sharing a room with the user, and the user)
 //   pm {sender: user, message, data} (recipient, echoed to sender)   pong {at} (echo of ping)
 // A join (or create with autoJoin) sends roomJoin/userEnter first, then leaves the "leave" room.
 using System;
@@ -27,7 +27,6 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
-using System.Text.Json;
 using System.Text.Json.Nodes;
 using System.Threading;
 
@@ -134,7 +133,7 @@ public class SmartFoxServer
 		string type = (string)m["t"];
 		if (type == "ping")
 		{
-			Send(c, new JsonObject { ["t"] = "pong", ["at"] = m["at"]?.DeepClone() });
+			Send(c, new JsonObject { ["t"] = "pong", ["at"] = m["at"].DeepClone() });
 		}
 		else if (type == "login")
 		{
@@ -150,23 +149,20 @@ public class SmartFoxServer
 		}
 		else if (type == "setVars")
 		{
-			JsonArray changed = new JsonArray();
 			foreach (JsonNode e in m["vars"].AsArray())
 			{
 				c.Vars[(string)e["n"]] = e.DeepClone();
-				changed.Add((string)e["n"]);
 			}
 			HashSet<Client> to = new HashSet<Client> { c };
 			c.Rooms.ForEach(r => to.UnionWith(r.Users));
 			foreach (Client u in to)
 			{
-				Send(u, new JsonObject { ["t"] = "userVars", ["user"] = UserInfo(c), ["changed"] = changed.DeepClone() });
+				Send(u, new JsonObject { ["t"] = "userVars", ["user"] = UserInfo(c) });
 			}
 		}
 		else if (type == "join")
 		{
-			SfsRoom room = m["room"] == null ? null : m["room"].GetValueKind() == JsonValueKind.Number
-				? c.Zone.Rooms.Find(r => r.Id == (int)m["room"]) : c.Zone.Rooms.Find(r => r.Name == (string)m["room"]);
+			SfsRoom room = c.Zone.Rooms.Find(r => r.Name == (string)m["room"]);
 			string error = room == null ? "Room not found: " + m["room"]
 				: c.Rooms.Contains(room) ? "Room already joined: " + room.Name
 				: room.MaxUsers > 0 && room.Users.Count >= room.MaxUsers ? "Room is full: " + room.Name : null;
@@ -188,7 +184,7 @@ public class SmartFoxServer
 			string name = (string)m["name"];
 			if (string.IsNullOrEmpty(name) || c.Zone.Rooms.Exists(r => r.Name == name))
 			{
-				Send(c, new JsonObject { ["t"] = "roomCreateError", ["errorMessage"] = "Room name already taken: " + name });
+				Send(c, new JsonObject { ["t"] = "roomCreationError", ["errorMessage"] = "Room name already taken: " + name });
 				return;
 			}
 			SfsRoom room = new SfsRoom { Id = ++nextRoomId, Name = name, MaxUsers = (int)m["max"], Vars = m["vars"].DeepClone().AsArray() };
@@ -205,7 +201,7 @@ public class SmartFoxServer
 		else if (type == "pm")
 		{
 			Client to = c.Zone.Users.Values.FirstOrDefault(u => u.Id == (int)m["to"]);
-			JsonObject pm = new JsonObject { ["t"] = "pm", ["sender"] = UserInfo(c), ["message"] = (string)m["message"], ["data"] = m["data"]?.DeepClone() ?? new JsonArray() };
+			JsonObject pm = new JsonObject { ["t"] = "pm", ["sender"] = UserInfo(c), ["message"] = (string)m["message"], ["data"] = m["data"].DeepClone() };
 			if (to != null)
 			{
 				Send(to, pm);
@@ -302,7 +298,7 @@ public class SmartFoxServer
 
 	static JsonObject RoomInfo(SfsRoom r, bool withUsers)
 	{
-		JsonObject info = new JsonObject { ["id"] = r.Id, ["name"] = r.Name, ["max"] = r.MaxUsers, ["count"] = r.Users.Count, ["vars"] = r.Vars.DeepClone() };
+		JsonObject info = new JsonObject { ["id"] = r.Id, ["name"] = r.Name, ["count"] = r.Users.Count, ["vars"] = r.Vars.DeepClone() };
 		if (withUsers)
 		{
 			info["users"] = new JsonArray(r.Users.Select(u => (JsonNode)UserInfo(u)).ToArray());

@@ -26,11 +26,11 @@ class Seed
 
 class Entry { public int mid, score = -1, order; public bool refunded; }
 
-class Tournament { public int id, prize, seed, winner; public bool smart, decided; public List<Entry> entries = new List<Entry>(); }
+class Tournament { public int id, prize, seed; public bool smart, decided; public List<Entry> entries = new List<Entry>(); }
 
-class OfflineRequest { public int id, from, to, prize, seed, status = 1, fromScore = -1, toScore = -1, winner, order; public bool cancelled; }
+class OfflineRequest { public int id, from, to, prize, seed, status = 1, fromScore = -1, toScore = -1, winner; public bool cancelled; }
 
-class Match { public int id, mid, rival, prize, score, rivalScore, won; public long time; }
+class Match { public int mid, rival, prize, score, rivalScore, won; public long time; }
 
 class State
 {
@@ -98,13 +98,17 @@ class State
 				case "GetRegion": return new { error = "", region = m.region, realRegion = m.region };
 				case "Logout": sessions.Remove(sid); return Ok();
 				case "PlayerInformation":
-					return new { error = "", member_id = m.id, name = m.name, username = m.username, email = m.email, avatar_image = Url(m.avatar), country_flag = Url(m.flag) };
+					return new { error = "", member_id = m.id, name = m.name, username = m.username, avatar_image = Url(m.avatar), country_flag = Url(m.flag) };
 				case "GamePoints": return new { error = "", m.matchPoints, m.freePoints, m.rewardPoints, m.cash };
-				case "AddGamePoints": return AddPoints(m, Arg(f, "type"), Int(f, "amount"));
+				case "AddGamePoints":
+					if (Arg(f, "type") != "FreePlayPoints")
+						return Err("Unknown point type " + Arg(f, "type"));
+					m.freePoints += Int(f, "amount");
+					return Ok();
 				case "PurchaseMatchPoints": return Purchase(m, Int(f, "amount"), Arg(f, "password"));
 				case "GetFriends":
 				{
-					List<Member> all = FriendsOf(m);
+					List<Member> all = m.friends.OrderBy(id => id).Select(id => members[id]).ToList();
 					int next;
 					List<Member> page = PageOf(all, Int(f, "page"), Int(f, "page_size"), out next);
 					return new { error = "", friends = page.Select(x => FriendJson(x, true)).ToArray(), total = all.Count, next_friends = next };
@@ -140,14 +144,14 @@ class State
 					{
 						error = "",
 						requests = requests.Where(r => (r.from == me && !r.cancelled && r.fromScore < 0) || (r.to == me && !r.cancelled && r.status != 3 && r.toScore < 0))
-							.OrderByDescending(r => r.order).Select(ChallengeJson).ToArray()
+							.OrderByDescending(r => r.id).Select(ChallengeJson).ToArray()
 					};
 				case "ChallengeTournamentReject": return Reject(m, Int(f, "request_id"));
 				case "ChallengeTournamentPlay": return Play(m, Int(f, "request_id"), Math.Max(0, Int(f, "score")));
 				case "ChallengeTournamentHistory":
 				{
 					int next;
-					List<Match> page = PageOf(matches.Where(x => x.mid == me).OrderByDescending(x => x.id).ToList(), Int(f, "page"), Int(f, "page_size"), out next);
+					List<Match> page = PageOf(matches.Where(x => x.mid == me).Reverse().ToList(), Int(f, "page"), Int(f, "page_size"), out next);
 					return new { error = "", history = page.Select(x => HistoryJson(m, x)).ToArray(), next = next };
 				}
 				case "ChallengeTournamentTopWinners":
@@ -205,20 +209,6 @@ class State
 		return new { error = "", sid = sid, member_id = m.id };
 	}
 
-	object AddPoints(Member m, string type, int amount)
-	{
-		int current = type.Contains("Free") ? m.freePoints : type.Contains("Match") ? m.matchPoints : type.Contains("Reward") ? m.rewardPoints : type.Contains("Cash") ? m.cash : -1;
-		if (current < 0)
-			return Err("Unknown point type " + type);
-		if (current + amount < 0)
-			return Err("Not enough points");
-		if (type.Contains("Free")) m.freePoints += amount;
-		else if (type.Contains("Match")) m.matchPoints += amount;
-		else if (type.Contains("Reward")) m.rewardPoints += amount;
-		else m.cash += amount;
-		return Ok();
-	}
-
 	// Billing stand-in: the eWallet pays only when a test allowed it (GET /test/allow-payment?member=<id>), once.
 	object Purchase(Member m, int amount, string passwordMd5)
 	{
@@ -234,11 +224,6 @@ class State
 	}
 
 	// ---- friends
-
-	List<Member> FriendsOf(Member m)
-	{
-		return m.friends.OrderBy(id => id).Select(id => members[id]).ToList();
-	}
 
 	object Search(Member m, string key, string by, bool friends, int page, int pageSize)
 	{
@@ -296,7 +281,7 @@ class State
 		if (e == null && en.score >= 0)
 			e = "Score already posted";
 		if (e != null)
-			return new { error = e, winner = "" };
+			return Err(e);
 		en.score = Math.Max(0, Int(f, "score"));
 		en.order = ++order;
 		m.rewardPoints += RewardPoints(t.prize);
@@ -393,7 +378,6 @@ class State
 	void Settle(Tournament t, Entry w)
 	{
 		t.decided = true;
-		t.winner = w.mid;
 		Pay(members[w.mid], t.prize);
 		foreach (Entry a in t.entries)
 		{
@@ -412,7 +396,7 @@ class State
 		if (e != null)
 			return Err(e);
 		Charge(m, prize, -1);
-		requests.Add(new OfflineRequest { id = nextId++, from = m.id, to = to, prize = prize, seed = random.Next(1, 10000), order = ++order });
+		requests.Add(new OfflineRequest { id = nextId++, from = m.id, to = to, prize = prize, seed = random.Next(1, 10000) });
 		return Ok();
 	}
 
@@ -501,7 +485,7 @@ class State
 
 	void AddMatch(int mid, int score, int rival, int rivalScore, int prize, bool won)
 	{
-		matches.Add(new Match { id = nextId++, mid = mid, rival = rival, prize = prize, score = score, rivalScore = rivalScore, won = won ? 1 : 0, time = Now() });
+		matches.Add(new Match { mid = mid, rival = rival, prize = prize, score = score, rivalScore = rivalScore, won = won ? 1 : 0, time = Now() });
 	}
 
 	object FriendJson(Member x, bool isFriend)
@@ -530,7 +514,7 @@ class State
 		Member c = members[x.rival];
 		return new
 		{
-			id = x.id, prize = x.prize.ToString(), score = x.score.ToString(), won = x.won, completeDate = x.time.ToString(),
+			prize = x.prize.ToString(), score = x.score.ToString(), won = x.won, completeDate = x.time.ToString(),
 			competitor = new
 			{
 				mid = c.id.ToString(), name = c.name, avatar_image = Url(c.avatar), countryFlag = Url(c.flag), score = x.rivalScore.ToString(),

@@ -5,14 +5,11 @@ using System.Collections.Generic;
 
 public static class Branch
 {
-	public static Dictionary<string, string> openedLinkParams;
-
-	static string identity;
+	static readonly Dictionary<string, string> openedLinkParams = new Dictionary<string, string>();
 
 	// Host-facing: the app was opened from this invite link.
 	public static void OpenLink(string url)
 	{
-		openedLinkParams = new Dictionary<string, string>();
 		int q = url.IndexOf('?');
 		if (q >= 0)
 		{
@@ -29,9 +26,8 @@ public static class Branch
 
 	public static void initSession(Action<Dictionary<string, string>> callback)
 	{
-		Dictionary<string, string> parameters = openedLinkParams != null ? new Dictionary<string, string>(openedLinkParams) : new Dictionary<string, string>();
-		Console.WriteLine("[Branch] session started with " + parameters.Count + " link params");
-		callback(parameters);
+		Console.WriteLine("[Branch] session started with " + openedLinkParams.Count + " link params");
+		callback(openedLinkParams);
 	}
 
 	public static void getShortURL(Dictionary<string, string> parameters, Action<string> callback)
@@ -48,13 +44,11 @@ public static class Branch
 
 	public static void setIdentity(string id)
 	{
-		identity = id;
-		Console.WriteLine("[Branch] identity " + identity);
+		Console.WriteLine("[Branch] identity " + id);
 	}
 
 	public static void logout()
 	{
-		identity = null;
 		Console.WriteLine("[Branch] logout");
 	}
 }

@@ -5,7 +5,7 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 {
 	public static class ObscuredPrefs
 	{
-		public static int GetInt(string key, int defaultValue = 0)
+		public static int GetInt(string key, int defaultValue)
 		{
 			return PlayerPrefs.GetInt(key, defaultValue);
 		}

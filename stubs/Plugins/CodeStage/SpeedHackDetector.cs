@@ -9,8 +9,6 @@ namespace CodeStage.AntiCheat.Detectors
 {
 	public class SpeedHackDetector : MonoBehaviour
 	{
-		static SpeedHackDetector instance;
-
 		readonly System.Diagnostics.Stopwatch wall = System.Diagnostics.Stopwatch.StartNew();
 		Action onDetected;
 		float interval;
@@ -24,17 +22,11 @@ namespace CodeStage.AntiCheat.Detectors
 
 		public static void StartDetection(Action callback, float checkInterval, byte maxFalsePositives, int coolDown)
 		{
-			if (instance == null)
-			{
-				instance = new GameObject("SpeedHackDetector").AddComponent<SpeedHackDetector>();
-			}
-			instance.onDetected = callback;
-			instance.interval = checkInterval;
-			instance.maxFalsePositives = maxFalsePositives;
-			instance.coolDown = coolDown;
-			instance.sampled = false;
-			instance.falsePositives = 0;
-			instance.goodChecks = 0;
+			SpeedHackDetector detector = new GameObject("SpeedHackDetector").AddComponent<SpeedHackDetector>();
+			detector.onDetected = callback;
+			detector.interval = checkInterval;
+			detector.maxFalsePositives = maxFalsePositives;
+			detector.coolDown = coolDown;
 		}
 
 		void Update()

@@ -1,5 +1,5 @@
 // Stand-in for the Facebook SDK for Unity (Facebook.Unity.FB): a plain sign-in/share service that signs in
-// at once and prints and remembers shared links. Only the members ExtendedMenu uses.
+// at once, prints and remembers shared links. Only the members ExtendedMenu uses.
 using System;
 using System.Collections.Generic;
 
@@ -22,38 +22,29 @@ namespace Facebook.Unity
 
 	public static class FB
 	{
-		public static List<string> sharedLinks = new List<string>();
-
 		public static bool IsInitialized { get; private set; }
 		public static bool IsLoggedIn { get; private set; }
 
 		public static void Init(InitDelegate onInitComplete)
 		{
 			IsInitialized = true;
-			if (onInitComplete != null)
-			{
-				onInitComplete();
-			}
+			onInitComplete();
 		}
 
 		public static void LogInWithReadPermissions(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
 		{
 			IsLoggedIn = true;
-			if (callback != null)
-			{
-				callback(new Result("{\"access_token\":\"" + Guid.NewGuid().ToString("N") + "\"}"));
-			}
+			callback(new Result("{\"access_token\":\"" + Guid.NewGuid().ToString("N") + "\"}"));
 		}
+
+		public static readonly List<string> sharedLinks = new List<string>();
 
 		public static void ShareLink(Uri contentURL, string contentTitle, string contentDescription, Uri photoURL, FacebookDelegate<IShareResult> callback)
 		{
-			string line = contentURL.OriginalString + " | " + contentTitle + " | " + contentDescription;
-			Console.WriteLine("[FB.ShareLink] " + line);
-			sharedLinks.Add(line);
-			if (callback != null)
-			{
-				callback(new Result("{\"posted\":true}"));
-			}
+			string shared = contentURL.OriginalString + " | " + contentTitle + " | " + contentDescription;
+			sharedLinks.Add(shared);
+			Console.WriteLine("[FB.ShareLink] " + shared);
+			callback(new Result("{\"posted\":true}"));
 		}
 
 		class Result : ILoginResult, IShareResult

@@ -44,14 +44,8 @@ public class Pushwoosh
 		if (!registered && (OnInitialized != null || OnRegisteredForPushNotifications != null))
 		{
 			registered = true;
-			if (OnInitialized != null)
-			{
-				OnInitialized();
-			}
-			if (OnRegisteredForPushNotifications != null)
-			{
-				OnRegisteredForPushNotifications(Guid.NewGuid().ToString("N"));
-			}
+			OnInitialized?.Invoke();
+			OnRegisteredForPushNotifications?.Invoke(Guid.NewGuid().ToString("N"));
 		}
 		string[] received;
 		lock (payloads)
@@ -61,10 +55,7 @@ public class Pushwoosh
 		}
 		foreach (string payload in received)
 		{
-			if (OnPushNotificationsReceived != null)
-			{
-				OnPushNotificationsReceived(payload);
-			}
+			OnPushNotificationsReceived?.Invoke(payload);
 		}
 	}
 }

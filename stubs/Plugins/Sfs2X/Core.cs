@@ -8,13 +8,10 @@ namespace Sfs2X.Core
 
 	public class BaseEvent
 	{
-		public BaseEvent(string type, IDictionary<string, object> parameters)
+		public BaseEvent(IDictionary<string, object> parameters)
 		{
-			Type = type;
 			Params = parameters;
 		}
-
-		public string Type { get; private set; }
 
 		// Values are boxed with the exact types the callers cast to (bool, string, int, SFSUser, Room, ISFSObject).
 		public IDictionary<string, object> Params { get; private set; }
@@ -28,7 +25,6 @@ namespace Sfs2X.Core
 		public const string LOGIN_ERROR = "loginError";
 		public const string LOGOUT = "logout";
 		public const string ROOM_ADD = "roomAdd";
-		public const string ROOM_REMOVE = "roomRemove";
 		public const string ROOM_JOIN = "roomJoin";
 		public const string ROOM_JOIN_ERROR = "roomJoinError";
 		public const string ROOM_CREATION_ERROR = "roomCreationError";

@@ -1,6 +1,5 @@
 // Stand-in for the SmartFox 2X client API (Sfs2X.Entities, .Data, .Variables): users, rooms, the client's
 // user and room managers, typed variables and SFSObject. The client keeps one SFSUser object per user id.
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -31,7 +30,6 @@ namespace Sfs2X.Entities
 		public string Name { get; private set; }
 		public UserVariable GetVariable(string name) => vars.TryGetValue(name, out UserVariable v) ? v : null;
 		public bool ContainsVariable(string name) => vars.ContainsKey(name);
-		public override string ToString() => "[User " + Name + " #" + Id + "]";
 	}
 
 	public class Room
@@ -49,13 +47,11 @@ namespace Sfs2X.Entities
 
 		public int Id { get; private set; }
 		public string Name { get; private set; }
-		public int MaxUsers { get; internal set; }
 		// Users are known only in joined rooms; for the others this is the count the server last announced.
 		public int UserCount => joined ? users.Count : count;
 		// A fresh copy each call (callers remove items from it).
 		public List<User> UserList => new List<User>(users);
 		public RoomVariable GetVariable(string name) => vars.TryGetValue(name, out RoomVariable v) ? v : null;
-		public override string ToString() => "[Room " + Name + " #" + Id + "]";
 	}
 
 	// The rooms of the zone, as the server announced them (login, ROOM_ADD, removal).
@@ -63,10 +59,9 @@ namespace Sfs2X.Entities
 	{
 		internal readonly List<Room> rooms = new List<Room>();
 
-		public bool ContainsRoom(object idOrName) => (idOrName is int id ? GetRoomById(id) : GetRoomByName(idOrName as string)) != null;
+		public bool ContainsRoom(string name) => GetRoomByName(name) != null;
 		public Room GetRoomByName(string name) => rooms.Find(r => r.Name == name);
 		public Room GetRoomById(int id) => rooms.Find(r => r.Id == id);
-		public List<Room> GetRoomList() => new List<Room>(rooms);
 		public List<Room> GetJoinedRooms() => rooms.FindAll(r => r.joined);
 	}
 
@@ -116,7 +111,6 @@ namespace Sfs2X.Entities.Variables
 		public int GetIntValue() => (int)Value;
 		public bool GetBoolValue() => (bool)Value;
 		public string GetStringValue() => (string)Value;
-		public override string ToString() => Name + "=" + Value;
 	}
 
 	public class SFSRoomVariable : SFSUserVariable, RoomVariable
@@ -185,14 +179,10 @@ namespace Sfs2X.Entities.Data
 				e["t"] = "b";
 				e["v"] = b;
 			}
-			else if (value == null || value is string)
+			else
 			{
 				e["t"] = "s";
 				e["v"] = (string)value;
-			}
-			else
-			{
-				throw new ArgumentException("SmartFox stand-in: unsupported value type " + value.GetType() + " for '" + name + "'");
 			}
 			return e;
 		}

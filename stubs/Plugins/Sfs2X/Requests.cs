@@ -1,6 +1,5 @@
 // Stand-in for the SmartFox 2X client API (Sfs2X.Requests): the requests MultiplayerManager sends, each one JSON
-// line for the stand-in server (stubs/Server/SmartFoxServer.cs). Most are built when made; those that depend on
-// the client's state (last joined room) or on a collection the caller keeps (variables) are built at Send.
+// line for the stand-in server (stubs/Server/SmartFoxServer.cs), built when made.
 using System.Collections.Generic;
 using System.Text.Json.Nodes;
 using Sfs2X.Entities;
@@ -9,21 +8,14 @@ using Sfs2X.Entities.Variables;
 
 namespace Sfs2X.Requests
 {
-	public interface IRequest
+	public abstract class BaseRequest
 	{
-	}
+		internal JsonObject message;
 
-	public abstract class BaseRequest : IRequest
-	{
-		protected JsonObject message;
-
-		// null = nothing to send
-		internal virtual JsonObject ToMessage(SmartFox sfs) => message;
-
-		internal static JsonArray Variables<T>(IEnumerable<T> vars) where T : UserVariable
+		internal static JsonArray Variables(IEnumerable<UserVariable> vars)
 		{
 			JsonArray a = new JsonArray();
-			foreach (T v in vars)
+			foreach (UserVariable v in vars)
 			{
 				a.Add(Wire.Entry(v.Name, v.Value));
 			}
@@ -33,9 +25,9 @@ namespace Sfs2X.Requests
 
 	public class LoginRequest : BaseRequest
 	{
-		public LoginRequest(string userName, string password = "", string zoneName = null)
+		public LoginRequest(string userName, string password, string zoneName)
 		{
-			message = new JsonObject { ["t"] = "login", ["user"] = userName, ["password"] = password, ["zone"] = zoneName };
+			message = new JsonObject { ["t"] = "login", ["user"] = userName, ["zone"] = zoneName };
 		}
 	}
 
@@ -49,48 +41,26 @@ namespace Sfs2X.Requests
 
 	public class SetUserVariablesRequest : BaseRequest
 	{
-		readonly ICollection<UserVariable> userVariables;
-
-		// Read at each Send (the caller sends one instance again and again).
 		public SetUserVariablesRequest(ICollection<UserVariable> userVariables)
 		{
-			this.userVariables = userVariables;
+			message = new JsonObject { ["t"] = "setVars", ["vars"] = Variables(userVariables) };
 		}
-
-		internal override JsonObject ToMessage(SmartFox sfs) => new JsonObject { ["t"] = "setVars", ["vars"] = Variables(userVariables) };
 	}
 
 	public class JoinRoomRequest : BaseRequest
 	{
-		readonly int? roomIdToLeave;
-
-		// id: room id (int) or name. roomIdToLeave null = leave the last joined room; -1 = none. No passwords here.
-		public JoinRoomRequest(object id, string pass = null, int? roomIdToLeave = null)
+		// No passwords here.
+		public JoinRoomRequest(string name, string pass = null, int? roomIdToLeave = null)
 		{
-			message = new JsonObject { ["t"] = "join", ["room"] = id is int i ? JsonValue.Create(i) : JsonValue.Create(id as string) };
-			this.roomIdToLeave = roomIdToLeave;
-		}
-
-		internal override JsonObject ToMessage(SmartFox sfs)
-		{
-			message["leave"] = roomIdToLeave ?? (sfs.LastJoinedRoom != null ? sfs.LastJoinedRoom.Id : (int?)null);
-			return message;
+			message = new JsonObject { ["t"] = "join", ["room"] = name, ["leave"] = roomIdToLeave };
 		}
 	}
 
 	public class LeaveRoomRequest : BaseRequest
 	{
-		readonly Room room;
-
-		public LeaveRoomRequest(Room room = null)
+		public LeaveRoomRequest(Room room)
 		{
-			this.room = room;
-		}
-
-		internal override JsonObject ToMessage(SmartFox sfs)
-		{
-			Room r = room ?? sfs.LastJoinedRoom;
-			return r == null ? null : new JsonObject { ["t"] = "leave", ["room"] = r.Id };
+			message = new JsonObject { ["t"] = "leave", ["room"] = room.Id };
 		}
 	}
 
@@ -108,7 +78,7 @@ namespace Sfs2X.Requests
 
 	public class CreateRoomRequest : BaseRequest
 	{
-		public CreateRoomRequest(RoomSettings settings, bool autoJoin = false, Room roomToLeave = null)
+		public CreateRoomRequest(RoomSettings settings, bool autoJoin, Room roomToLeave)
 		{
 			message = new JsonObject
 			{

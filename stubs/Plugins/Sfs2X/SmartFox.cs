@@ -22,13 +22,12 @@ namespace Sfs2X
 {
 	public class SmartFox
 	{
-		readonly bool debug;
 		readonly Dictionary<string, List<EventListenerDelegate>> listeners = new Dictionary<string, List<EventListenerDelegate>>();
 		readonly List<KeyValuePair<LogLevel, EventListenerDelegate>> logListeners = new List<KeyValuePair<LogLevel, EventListenerDelegate>>();
 		readonly Queue<JsonObject> inbox = new Queue<JsonObject>();
 		readonly Dictionary<int, SFSUser> userCache = new Dictionary<int, SFSUser>();
 		readonly List<int> lagValues = new List<int>();
-		int lagQueueSize = 10;
+		int lagQueueSize;
 
 		// Shared with the connection thread and the lag timer: guarded by writeLock.
 		readonly object writeLock = new object();
@@ -39,7 +38,6 @@ namespace Sfs2X
 
 		public SmartFox(bool debug)
 		{
-			this.debug = debug;
 			RoomManager = new SFSRoomManager();
 			UserManager = new SFSUserManager(this);
 		}
@@ -49,7 +47,7 @@ namespace Sfs2X
 		public Room LastJoinedRoom { get; private set; }
 		public SFSRoomManager RoomManager { get; private set; }
 		public SFSUserManager UserManager { get; private set; }
-		public List<Room> RoomList => RoomManager.GetRoomList();
+		public List<Room> RoomList => RoomManager.rooms;
 		public Room GetRoomByName(string name) => RoomManager.GetRoomByName(name);
 
 		public void AddEventListener(string eventType, EventListenerDelegate listener)
@@ -90,25 +88,21 @@ namespace Sfs2X
 			Enqueue(Msg("_lost", "reason", "manual"));
 		}
 
-		public void Send(IRequest request)
+		public void Send(BaseRequest request)
 		{
 			if (!connected || (MySelf == null && !(request is LoginRequest)))
 			{
 				Log(LogLevel.WARN, (connected ? "Not logged in: " : "Not connected: ") + request.GetType().Name + " not sent");
 				return;
 			}
-			JsonObject m = ((BaseRequest)request).ToMessage(this);
-			if (m != null)
-			{
-				Write(m);
-			}
+			Write(request.message);
 		}
 
 		// Every interval seconds a ping goes to the server and back; PING_PONG reports the average round trip (ms)
 		// of the last queueSize pings.
 		public void EnableLagMonitor(bool enabled, int interval = 4, int queueSize = 10)
 		{
-			lagQueueSize = Math.Max(1, queueSize);
+			lagQueueSize = queueSize;
 			lagValues.Clear();
 			lock (writeLock)
 			{
@@ -116,7 +110,7 @@ namespace Sfs2X
 				lagTimer = null;
 				if (enabled && connected)
 				{
-					lagTimer = new Timer(state => Write(Msg("ping", "at", Stopwatch.GetTimestamp())), null, 0, Math.Max(1, interval) * 1000);
+					lagTimer = new Timer(state => Write(Msg("ping", "at", Stopwatch.GetTimestamp())), null, 0, interval * 1000);
 				}
 			}
 		}
@@ -230,18 +224,10 @@ namespace Sfs2X
 
 		void Log(LogLevel level, string text)
 		{
-			if (level > LogLevel.DEBUG || debug)
-			{
-				JsonObject m = Msg("_log", "message", text);
-				m["level"] = (int)level;
-				Enqueue(m);
-			}
+			JsonObject m = Msg("_log", "message", text);
+			m["level"] = (int)level;
+			Enqueue(m);
 		}
-
-		static readonly Dictionary<string, string> ErrorEvents = new Dictionary<string, string>
-		{
-			["loginError"] = SFSEvent.LOGIN_ERROR, ["roomJoinError"] = SFSEvent.ROOM_JOIN_ERROR, ["roomCreateError"] = SFSEvent.ROOM_CREATION_ERROR
-		};
 
 		static JsonObject Msg(string type, string key, JsonNode value) => new JsonObject { ["t"] = type, [key] = value };
 
@@ -259,7 +245,7 @@ namespace Sfs2X
 		{
 			if (listeners.TryGetValue(type, out List<EventListenerDelegate> list))
 			{
-				BaseEvent evt = new BaseEvent(type, parameters);
+				BaseEvent evt = new BaseEvent(parameters);
 				foreach (EventListenerDelegate listener in list.ToArray())
 				{
 					listener(evt);
@@ -275,7 +261,7 @@ namespace Sfs2X
 			{
 			case "_log":
 				LogLevel level = (LogLevel)(int)m["level"];
-				BaseEvent logEvent = new BaseEvent(level.ToString(), P("message", (string)m["message"]));
+				BaseEvent logEvent = new BaseEvent(P("message", (string)m["message"]));
 				foreach (KeyValuePair<LogLevel, EventListenerDelegate> kv in logListeners.ToArray())
 				{
 					if (level >= kv.Key)
@@ -310,12 +296,12 @@ namespace Sfs2X
 					RoomFrom(info);
 				}
 				Log(LogLevel.INFO, "Logged in as " + user.Name + " (id " + user.Id + ") in zone " + (string)m["zone"]);
-				Dispatch(SFSEvent.LOGIN, P("user", user, "zone", (string)m["zone"]));
+				Dispatch(SFSEvent.LOGIN, P());
 				break;
-			case "loginError":
-			case "roomJoinError":
-			case "roomCreateError":
-				Dispatch(ErrorEvents[(string)m["t"]], P("errorMessage", (string)m["errorMessage"]));
+			case SFSEvent.LOGIN_ERROR:
+			case SFSEvent.ROOM_JOIN_ERROR:
+			case SFSEvent.ROOM_CREATION_ERROR:
+				Dispatch((string)m["t"], P("errorMessage", (string)m["errorMessage"]));
 				break;
 			case "logout":
 				ClearSession();
@@ -325,9 +311,7 @@ namespace Sfs2X
 				Dispatch(SFSEvent.ROOM_ADD, P("room", RoomFrom(m["room"])));
 				break;
 			case "roomRemove":
-				room = RoomManager.GetRoomById((int)m["room"]);
-				RoomManager.rooms.Remove(room);
-				Dispatch(SFSEvent.ROOM_REMOVE, P("room", room));
+				RoomManager.rooms.Remove(RoomManager.GetRoomById((int)m["room"]));
 				break;
 			case "roomJoin":
 				LastJoinedRoom = room = RoomFrom(m["room"]);
@@ -360,9 +344,7 @@ namespace Sfs2X
 				Dispatch(SFSEvent.USER_EXIT_ROOM, P("user", user, "room", room));
 				break;
 			case "userVars":
-				user = UserFrom(m["user"]);
-				List<string> changed = m["changed"].AsArray().Select(n => (string)n).ToList();
-				Dispatch(SFSEvent.USER_VARIABLES_UPDATE, P("user", user, "changedVars", changed));
+				Dispatch(SFSEvent.USER_VARIABLES_UPDATE, P("user", UserFrom(m["user"])));
 				break;
 			case "pm":
 				user = UserFrom(m["sender"]);
@@ -403,7 +385,6 @@ namespace Sfs2X
 				room = new Room((int)info["id"], (string)info["name"]);
 				RoomManager.rooms.Add(room);
 			}
-			room.MaxUsers = (int)info["max"];
 			room.count = (int)info["count"];
 			foreach (JsonNode e in info["vars"].AsArray())
 			{

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine.Application, Debug, Resources, TouchScreenKeyboard,
-// SerializeField): OpenURL and LoadLevel print and record, Quit only raises a flag the host reads.
+// SerializeField): OpenURL and LoadLevel print and remember, Quit only raises a flag the host reads.
 using System;
 using System.Collections.Generic;
 
@@ -7,18 +7,19 @@ namespace UnityEngine
 {
 	public static class Application
 	{
-		public static string productName { get; set; } = "Game";
-		public static string version { get; set; } = "1.0";
+		public static string productName { get; } = "Game";
+		public static string version { get; } = "1.0";
 
-		// Host-facing records.
+		// Host-facing.
 		public static bool quitRequested;
+
 		public static readonly List<string> openedUrls = new List<string>();
 		public static readonly List<string> loadedLevels = new List<string>();
 
 		public static void OpenURL(string url)
 		{
-			Console.WriteLine("[OpenURL] " + url);
 			openedUrls.Add(url);
+			Console.WriteLine("[OpenURL] " + url);
 		}
 
 		public static void Quit()
@@ -28,8 +29,8 @@ namespace UnityEngine
 
 		public static void LoadLevel(string name)
 		{
-			Console.WriteLine("[LoadLevel] " + name);
 			loadedLevels.Add(name);
+			Console.WriteLine("[LoadLevel] " + name);
 		}
 	}
 
@@ -38,11 +39,6 @@ namespace UnityEngine
 		public static void Log(object message)
 		{
 			Console.WriteLine(message);
-		}
-
-		public static void LogWarning(object message)
-		{
-			Console.WriteLine("[Warning] " + message);
 		}
 
 		public static void LogError(object message)
@@ -58,9 +54,8 @@ namespace UnityEngine
 
 	public static class Resources
 	{
-		public static AsyncOperation UnloadUnusedAssets()
+		public static void UnloadUnusedAssets()
 		{
-			return new AsyncOperation();
 		}
 	}
 

@@ -5,7 +5,7 @@ namespace UnityEngine
 	public class Texture2D : Object
 	{
 		// Host-facing: the URL or placeholder name the texture came from.
-		public string source { get; set; }
+		public string source { get; }
 
 		// Not decoded: no size.
 		public int width { get; }
@@ -20,7 +20,7 @@ namespace UnityEngine
 	public class Sprite : Object
 	{
 		// Host-facing: the URL or placeholder name the sprite came from.
-		public string source { get; set; }
+		public string source { get; }
 
 		public Sprite(string source)
 		{

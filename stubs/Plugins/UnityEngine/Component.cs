@@ -18,29 +18,9 @@ namespace UnityEngine
 			return gameObject.GetComponent<T>();
 		}
 
-		public T[] GetComponents<T>()
-		{
-			return gameObject.GetComponents<T>();
-		}
-
 		public T GetComponentInChildren<T>()
 		{
-			return gameObject.GetComponentInChildren<T>(false);
-		}
-
-		public T GetComponentInChildren<T>(bool includeInactive)
-		{
-			return gameObject.GetComponentInChildren<T>(includeInactive);
-		}
-
-		public T[] GetComponentsInChildren<T>()
-		{
-			return gameObject.GetComponentsInChildren<T>(false);
-		}
-
-		public T[] GetComponentsInChildren<T>(bool includeInactive)
-		{
-			return gameObject.GetComponentsInChildren<T>(includeInactive);
+			return gameObject.GetComponentInChildren<T>();
 		}
 	}
 
@@ -68,7 +48,6 @@ namespace UnityEngine
 
 	public class Transform : Component
 	{
-		Transform parentTransform;
 		internal readonly List<Transform> children = new List<Transform>();
 
 		public Vector3 localPosition { get; set; }
@@ -76,18 +55,15 @@ namespace UnityEngine
 		// Accumulated by Rotate (degrees).
 		public Vector3 localEulerAngles { get; set; }
 
-		public Transform parent
-		{
-			get { return parentTransform; }
-		}
+		public Transform parent { get; private set; }
 
 		public void SetParent(Transform newParent)
 		{
-			if (!ReferenceEquals(parentTransform, null))
+			if (!ReferenceEquals(parent, null))
 			{
-				parentTransform.children.Remove(this);
+				parent.children.Remove(this);
 			}
-			parentTransform = newParent;
+			parent = newParent;
 			if (!ReferenceEquals(newParent, null))
 			{
 				newParent.children.Add(this);

@@ -16,11 +16,6 @@ namespace UnityEngine.Events
 			listeners.Add(call);
 		}
 
-		public void RemoveAllListeners()
-		{
-			listeners.Clear();
-		}
-
 		public void Invoke()
 		{
 			foreach (UnityAction call in listeners.ToArray())
@@ -37,11 +32,6 @@ namespace UnityEngine.Events
 		public void AddListener(UnityAction<T0> call)
 		{
 			listeners.Add(call);
-		}
-
-		public void RemoveAllListeners()
-		{
-			listeners.Clear();
 		}
 
 		public void Invoke(T0 arg0)

@@ -81,10 +81,6 @@ namespace UnityEngine
 
 		public Component AddComponent(Type type)
 		{
-			if (type.IsInstanceOfType(transform))
-			{
-				return transform;
-			}
 			Component c = (Component)Activator.CreateInstance(type, true);
 			c.gameObject = this;
 			components.Add(c);
@@ -124,18 +120,8 @@ namespace UnityEngine
 
 		public T GetComponentInChildren<T>()
 		{
-			return GetComponentInChildren<T>(false);
-		}
-
-		public T GetComponentInChildren<T>(bool includeInactive)
-		{
-			T[] found = GetComponentsInChildren<T>(includeInactive);
+			T[] found = GetComponentsInChildren<T>(false);
 			return found.Length > 0 ? found[0] : default(T);
-		}
-
-		public T[] GetComponentsInChildren<T>()
-		{
-			return GetComponentsInChildren<T>(false);
 		}
 
 		// Depth first, this object first; inactive objects are skipped unless includeInactive.

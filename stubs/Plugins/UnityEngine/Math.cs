@@ -4,19 +4,15 @@ using System;
 
 namespace UnityEngine
 {
+	// Only passed to Sprite.Create, which ignores it.
 	public struct Vector2
 	{
-		public float x;
-		public float y;
-
 		public Vector2(float x, float y)
 		{
-			this.x = x;
-			this.y = y;
 		}
 	}
 
-	public struct Vector3 : IEquatable<Vector3>
+	public struct Vector3
 	{
 		public float x;
 		public float y;
@@ -57,31 +53,13 @@ namespace UnityEngine
 		{
 			return x == other.x && y == other.y && z == other.z;
 		}
-
-		public override bool Equals(object other)
-		{
-			return other is Vector3 && Equals((Vector3)other);
-		}
-
-		public override int GetHashCode()
-		{
-			return HashCode.Combine(x, y, z);
-		}
 	}
 
+	// Only passed to Sprite.Create, which ignores it.
 	public struct Rect
 	{
-		public float x;
-		public float y;
-		public float width;
-		public float height;
-
 		public Rect(float x, float y, float width, float height)
 		{
-			this.x = x;
-			this.y = y;
-			this.width = width;
-			this.height = height;
 		}
 	}
 

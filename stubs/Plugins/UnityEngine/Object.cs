@@ -13,28 +13,13 @@ namespace UnityEngine
 				Component component = this as Component;
 				return !ReferenceEquals(component, null) ? component.gameObject.name : objectName;
 			}
-			set
-			{
-				Component component = this as Component;
-				if (!ReferenceEquals(component, null))
-				{
-					component.gameObject.name = value;
-				}
-				else
-				{
-					objectName = value;
-				}
-			}
+			// Set on game objects and assets only.
+			set { objectName = value; }
 		}
 
+		// No object is ever destroyed here, so this is reference equality.
 		public static bool operator ==(Object a, Object b)
 		{
-			bool aNull = ReferenceEquals(a, null);
-			bool bNull = ReferenceEquals(b, null);
-			if (aNull || bNull)
-			{
-				return aNull && bNull;
-			}
 			return ReferenceEquals(a, b);
 		}
 

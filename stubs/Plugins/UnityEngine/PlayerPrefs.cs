@@ -22,15 +22,13 @@ namespace UnityEngine
 
 		static readonly JsonSerializerOptions options = new JsonSerializerOptions { IncludeFields = true };
 		static Store store;
-		static string loadedFrom;
 
 		static Store Data
 		{
 			get
 			{
-				if (store == null || loadedFrom != FilePath)
+				if (store == null)
 				{
-					loadedFrom = FilePath;
 					store = File.Exists(FilePath) ? JsonSerializer.Deserialize<Store>(File.ReadAllText(FilePath), options) : new Store();
 				}
 				return store;
@@ -42,7 +40,7 @@ namespace UnityEngine
 			File.WriteAllText(FilePath, JsonSerializer.Serialize(Data, options));
 		}
 
-		public static int GetInt(string key, int defaultValue = 0)
+		public static int GetInt(string key, int defaultValue)
 		{
 			int value;
 			return Data.ints.TryGetValue(key, out value) ? value : defaultValue;
@@ -55,7 +53,7 @@ namespace UnityEngine
 			Save();
 		}
 
-		public static string GetString(string key, string defaultValue = "")
+		public static string GetString(string key, string defaultValue)
 		{
 			string value;
 			return Data.strings.TryGetValue(key, out value) ? value : defaultValue;
@@ -96,11 +94,6 @@ namespace UnityEngine
 			T value = JsonSerializer.Deserialize<T>(json, options);
 			FillNested(value, 0);
 			return value;
-		}
-
-		public static string ToJson(object obj)
-		{
-			return JsonSerializer.Serialize(obj, obj.GetType(), options);
 		}
 
 		static void FillNested(object obj, int depth)

@@ -27,20 +27,12 @@ namespace UnityEngine.UI
 
 	public class Button : Selectable
 	{
-		public class ButtonClickedEvent : UnityEvent
-		{
-		}
-
-		public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
+		public UnityEvent onClick { get; } = new UnityEvent();
 	}
 
 	public class Toggle : Selectable
 	{
-		public class ToggleEvent : UnityEvent<bool>
-		{
-		}
-
-		public ToggleEvent onValueChanged = new ToggleEvent();
+		public UnityEvent<bool> onValueChanged = new UnityEvent<bool>();
 		ToggleGroup toggleGroup;
 		bool on;
 

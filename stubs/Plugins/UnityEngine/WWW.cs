@@ -61,11 +61,6 @@ namespace UnityEngine
 			get { return failure; }
 		}
 
-		public byte[] bytes
-		{
-			get { return body ?? new byte[0]; }
-		}
-
 		public string text
 		{
 			get { return body == null ? "" : Encoding.UTF8.GetString(body); }
@@ -89,11 +84,6 @@ namespace UnityEngine
 		public void AddField(string fieldName, string value)
 		{
 			fields.Add(new KeyValuePair<string, string>(fieldName, value));
-		}
-
-		public void AddField(string fieldName, int i)
-		{
-			AddField(fieldName, i.ToString());
 		}
 	}
 }
