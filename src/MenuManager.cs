@@ -88,7 +88,7 @@ namespace SolneVo
         {
             if (menu != null && menu != activeMenu)
             {
-                // Syncs the top bar's toggle or selection with the target screen; other screens
+                // Syncs the top bar's toggle with the target screen; other screens
                 // leave the toolbar as is.
                 if (menu == notifications)
                 {
@@ -96,7 +96,7 @@ namespace SolneVo
                 }
                 else if (menu == main)
                 {
-                    TopBarScript.Instance.play.Select();
+                    TopBarScript.Instance.play.isOn = true;
                 }
                 else if (menu == friends)
                 {

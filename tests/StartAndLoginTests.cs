@@ -131,6 +131,14 @@ namespace SolneVo.Tests
 				host.Do("toggle Play");
 				host.Expect("screen MainMenu");
 
+				// Back on the main menu another way (championship mode): the Play tab is on again.
+				host.Do("toggle Notifications", "toggle Extended", "call ExtendedMenu.ToggleChampionship");
+				Assert.Contains("Play [toggle on]", host.Expect("screen MainMenu"));
+				host.Do("toggle Notifications");
+				host.Expect("screen NotificationsMenu");
+				host.Do("toggle Play");
+				host.Expect("screen MainMenu");
+
 				host.Do("escape");
 				host.Expect("Are you sure you want to quit?");
 				host.Do("press No");
