@@ -129,14 +129,14 @@ namespace SolneVo
 
 		public void RemoveChallengeRequest(ChallengeRequestButton row)
 		{
-			challengeRequests.Remove(row.challengeRequest);
+			challengeRequests.RemoveAll(request => request.id == row.challengeRequest.id);
 			row.gameObject.SetActive(false);
 			UpdateNotificationsCount();
 		}
 
 		public void RemoveFriendRequest(FriendRequestButton row)
 		{
-			friendRequests.Remove(row.request);
+			friendRequests.RemoveAll(request => request.member_id == row.request.member_id);
 			row.gameObject.SetActive(false);
 			UpdateNotificationsCount();
 		}

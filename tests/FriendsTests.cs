@@ -109,9 +109,11 @@ namespace SolneVo.Tests
 				screen = alice.Expect("requests[0]/playerName \"Oscar Olsen\"");
 				Assert.Contains("requests[0]/incoming[0]", screen);
 				Assert.DoesNotContain("requests[1]", screen);
+				Assert.Contains("Notifications/count \"1\"", screen);
 				alice.Do("call FriendsMenu.requests[0].Accept");
 				screen = alice.Expect("genericText \"Oscar Olsen is now your friend\"");
 				Assert.DoesNotContain("requests[0]/playerName", screen);
+				Assert.DoesNotContain("Notifications/count", screen);
 				alice.Do("press OK", "toggle Tabs/List");
 				alice.Expect("11 Friends");
 				alice.Do("press nextButton");
