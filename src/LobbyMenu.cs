@@ -164,8 +164,8 @@ namespace SolneVo
                                     friendScripts[t].Init(newFriends[t], false);
                                 }
                             }
-                            CheckButtonsVisibilty();
                         }
+                        CheckButtonsVisibilty();
                     }
                     else
                     {
@@ -238,8 +238,8 @@ namespace SolneVo
                                             friendScripts[i].Init(newFriends[i], false);
                                         }
                                     }
-                                    CheckButtonsVisibilty();
                                 }
+                                CheckButtonsVisibilty();
                             }
                             refreshing = false;
                         }
@@ -247,12 +247,14 @@ namespace SolneVo
                     }
                     else
                     {
-                        // An empty room hides every slot, while friendsInLobby keeps its previous
-                        // content.
+                        // An empty room hides every slot and empties friendsInLobby.
                         for (int i = 0; i < friends.Length; i++)
                         {
                             friends[i].gameObject.SetActive(false);
                         }
+                        friendsInLobby = new List<Friend>();
+                        noOnlineFriendsFound.gameObject.SetActive(true);
+                        CheckButtonsVisibilty();
                         refreshing = false;
                     }
                 }

@@ -1278,6 +1278,7 @@ namespace SolneVo
 				case "not enough points":
 					Alerts.Instance.CloseAnyPopup ();
 					Alerts.GenericMessage (sender.GetVariable ("name").GetStringValue () + " doesn't have enough points to play this match");
+					ResetFlags ();
 					break;
 				case "highLag":
 					Alerts.Instance.CloseAnyPopup ();

@@ -67,11 +67,12 @@ namespace SolneVo.Tests
 			using (StubServer server = new StubServer())
 			using (Host alice = Player(server, "alice"))
 			{
-				InLobby(server, 12);
 				alice.Do("call MainMenu.GoToLobby");
-				alice.Expect("No online friends found");
-				InLobby(server, 4, 5, 6, 7, 8);
-				// Five friends: the refresh fills four slots and a second page.
+				Assert.Contains("nextButton [button, not interactable]", alice.Expect("No online friends found"));
+				InLobby(server, 12, 4, 5, 6, 7);
+				alice.Expect("friends[3]/nameText");
+				// A fifth friend while the four slots are full: the refresh opens a second page.
+				InLobby(server, 8);
 				alice.Expect("nextButton [button]");
 				alice.Do("set LobbyMenu.refreshRate 600", "call LobbyMenu.Refresh");
 				string screen = alice.Expect("friends[3]/nameText");
@@ -157,7 +158,18 @@ namespace SolneVo.Tests
 			using (Host alice = Player(server, "alice"))
 			using (Host bob = Player(server, "bob"))
 			using (Host carol = Player(server, "carol"))
+			using (Host mallory = Player(server, "mallory"))
 			{
+				// Mallory can't pay the fee: Alice is told and is free for the next challenge.
+				Challenge(alice, mallory, "11", "Mallory Moneyless", "5", "a $5 match!");
+				mallory.Do("press Accept");
+				alice.Expect("Mallory Moneyless doesn't have enough points to play this match");
+				alice.Do("press OK");
+				Challenge(bob, alice, "1", "Alice Archer", "1", "Bob Baker challenges you to a $1 match!");
+				alice.Do("press Refuse");
+				bob.Expect("Alice Archer declined your challenge");
+				bob.Do("press OK");
+
 				Challenge(carol, alice, "1", "Alice Archer", null, "Carol Chen challenges you to a Practice match!");
 				bob.Do("call LobbyMenu.ChallengeFriend 1 Alice Archer", "press OnlinePrize1");
 				bob.Expect("Alice Archer can't receive your challenge right now");
