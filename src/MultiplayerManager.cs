@@ -565,6 +565,7 @@ namespace SolneVo
 						} else {
 							_TournamentID = tournamentID;
 							_Seed = int.Parse (seed);
+							SDK_Manager.Instance.matchPoints -= SDK_Manager.Instance.currentPrizeValue * 60;
 							LoadGameSceneNotSmartFox ();
 						}
 					});
@@ -595,7 +596,7 @@ namespace SolneVo
 		private void LoadGameScene (Room room)
 		{
 			SDK_Manager.Debug ("Loading Game Scene, room name = " + room.Name);
-			_BalanceBeforeMatch = (int)SDK_Manager.Instance.matchPoints;
+			_BalanceBeforeMatch = (int)SDK_Manager.Instance.matchPoints - SDK_Manager.Instance.currentPrizeValue * 60;
 			if (!gameStarted && room.UserCount > 1) {
 
 				SDK_Manager.Instance.loading.SetActive (true);

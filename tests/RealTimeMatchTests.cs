@@ -140,14 +140,19 @@ namespace SolneVo.Tests
 				Assert.Contains("playerPlace [image secondPlaceSprite]", bob.Expect("competitorScore \"5\""));
 				alice.Expect("cashText \"$45\"");
 				bob.Printed("Joined room The Lobby", 2);
+				bob.Expect("matchPointsText \"2700\"");
 
-				bob.Do("press playAgainButton", "press OnlinePrize0");
-				alice.Expect("Bob Baker challenges you to a Practice match!");
+				// A paid tie: the balance after the fee, then the refunded one the bottom bar shows.
+				bob.Do("press playAgainButton", "press OnlinePrize1");
+				alice.Expect("Bob Baker challenges you to a $1 match!");
 				Accept(bob, alice);
 				alice.Do("game finish 4");
 				bob.Do("game finish 4");
-				alice.Expect("Tie!\\nFee Refunded");
-				bob.Expect("Tie!\\nFee Refunded");
+				foreach (Host h in new[] { alice, bob })
+				{
+					h.Expect("Tie! Fee Refunded.\\nPrevious balance: 2640, current balance: 2700");
+					h.Expect("matchPointsText \"2700\"");
+				}
 			}
 		}
 

@@ -96,7 +96,7 @@ namespace SolneVo.Tests
 				// A zero score: the fee goes back.
 				PlaySmartMatch(alice, 5, 0);
 				screen = alice.Expect("Error happened! Fee Refunded.");
-				Assert.Contains("Previous balance: 2700, current balance: ", screen);
+				Assert.Contains("Previous balance: 2400, current balance: 2700", screen);
 				Assert.DoesNotContain("Reward Points", screen);
 				alice.Printed("\nTrue\n");
 				Assert.Contains("\"matchPoints\":2700,\"freePoints\":10,\"rewardPoints\":370,\"cash\":40", Points(server, "alice"));
