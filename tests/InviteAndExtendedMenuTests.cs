@@ -24,7 +24,7 @@ namespace SolneVo.Tests
 				host.LogIn("alice");
 				host.Do("toggle Extended", "call ExtendedMenu.Email");
 				string link = Link(host);
-				Assert.StartsWith("solnevo://invite?referrer=1&referrerName=Alice%20Archer&referrerPic=", link);
+				Assert.StartsWith("solnevo://invite/referrer%3D1%26referrerName%3DAlice%2520Archer%26referrerPic%3D", link);
 				host.Printed("[OpenURL] mailto:?subject=Invitation to Play Game&body=Alice Archer is inviting you to play Game. Download it now via this link " + link);
 				host.Do("call ExtendedMenu.SMS");
 				host.Printed("[OpenURL] sms:?body=Alice Archer is inviting you to play Game. Download it now via this link " + link);
@@ -44,8 +44,11 @@ namespace SolneVo.Tests
 			using (Host dave = new Host(server))
 			{
 				dave.LogIn("dave");
-				dave.Do("call ExtendedMenu.SMS");
-				using (Host guest = new Host(server, null, "--invite " + Link(dave)))
+				dave.Do("call ExtendedMenu.Email");
+				dave.Printed("[OpenURL] mailto:");
+				// A mail app ends the body at the next '&': the link at its end must be whole.
+				string body = Regex.Match(dave.Output, @"\[OpenURL\] mailto:[^&\r\n]*&body=([^&\r\n]*)").Groups[1].Value;
+				using (Host guest = new Host(server, null, "--invite " + body.Substring(body.LastIndexOf(' ') + 1)))
 				{
 					// The referrer's public name is cut to 30 characters.
 					string screen = guest.Expect("referrerImage [image http://127.0.0.1:" + server.httpPort + "/images/avatar/4.png]");

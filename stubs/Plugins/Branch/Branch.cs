@@ -1,5 +1,6 @@
-// Stand-in for the Branch deep-link / invite-link service: invite links are plain
-// solnevo://invite?<url-encoded params> URLs; the host opens one at start with OpenLink.
+// Stand-in for the Branch deep-link / invite-link service: invite links are
+// solnevo://invite/<url-encoded params, escaped again into one part>, which a mail, an SMS or a
+// tweet keeps whole as it keeps a short link; the host opens one at start with OpenLink.
 using System;
 using System.Collections.Generic;
 
@@ -10,16 +11,13 @@ public static class Branch
 	// Host-facing: the app was opened from this invite link.
 	public static void OpenLink(string url)
 	{
-		int q = url.IndexOf('?');
-		if (q >= 0)
+		string query = Uri.UnescapeDataString(url.Substring(url.LastIndexOf('/') + 1));
+		foreach (string pair in query.Split(new[] { '&' }, StringSplitOptions.RemoveEmptyEntries))
 		{
-			foreach (string pair in url.Substring(q + 1).Split(new[] { '&' }, StringSplitOptions.RemoveEmptyEntries))
-			{
-				int eq = pair.IndexOf('=');
-				string key = eq < 0 ? pair : pair.Substring(0, eq);
-				string value = eq < 0 ? "" : pair.Substring(eq + 1);
-				openedLinkParams[Uri.UnescapeDataString(key.Replace('+', ' '))] = Uri.UnescapeDataString(value.Replace('+', ' '));
-			}
+			int eq = pair.IndexOf('=');
+			string key = eq < 0 ? pair : pair.Substring(0, eq);
+			string value = eq < 0 ? "" : pair.Substring(eq + 1);
+			openedLinkParams[Uri.UnescapeDataString(key.Replace('+', ' '))] = Uri.UnescapeDataString(value.Replace('+', ' '));
 		}
 		Console.WriteLine("[Branch] opened link " + url);
 	}
@@ -37,7 +35,7 @@ public static class Branch
 		{
 			pairs.Add(Uri.EscapeDataString(p.Key) + "=" + Uri.EscapeDataString(p.Value ?? ""));
 		}
-		string url = "solnevo://invite?" + string.Join("&", pairs);
+		string url = "solnevo://invite/" + Uri.EscapeDataString(string.Join("&", pairs));
 		Console.WriteLine("[Branch] link " + url);
 		callback(url);
 	}
