@@ -173,6 +173,9 @@ namespace SolneVo
                         {
                             friends[i].gameObject.SetActive(false);
                         }
+                        friendsInLobby = new List<Friend>();
+                        noOnlineFriendsFound.gameObject.SetActive(true);
+                        CheckButtonsVisibilty();
                     }
                     refreshing = false;
                 }

@@ -117,9 +117,14 @@ namespace SolneVo.Tests
 				{
 					host.Do("toggle Extended", "call ExtendedMenu.ToggleChampionship");
 					host.Expect("screen MainMenu");
+					if (host == alice)
+					{
+						// No other champion yet: the lobby says so.
+						alice.Do("call MainMenu.GoToLobby");
+						Assert.Contains("nextButton [button, not interactable]", alice.Expect("No online friends found"));
+					}
 				}
 				// Oscar is no friend of Alice's: the lobby lists him as a champion-mode player.
-				alice.Do("call MainMenu.GoToLobby");
 				alice.Expect("friends[0]/nameText \"Oscar Olsen\"");
 				alice.Do("call LobbyMenu.friends[0].Challenge");
 				Assert.DoesNotContain("popup selectPrize", alice.Expect("Challenge sent to Oscar Olsen"));
