@@ -113,17 +113,13 @@ namespace SolneVo.Tests
 			{
 				alice.LogIn("alice");
 				oscar.LogIn("oscar");
-				foreach (Host host in new[] { alice, oscar })
-				{
-					host.Do("toggle Extended", "call ExtendedMenu.ToggleChampionship");
-					host.Expect("screen MainMenu");
-					if (host == alice)
-					{
-						// No other champion yet: the lobby says so.
-						alice.Do("call MainMenu.GoToLobby");
-						Assert.Contains("nextButton [button, not interactable]", alice.Expect("No online friends found"));
-					}
-				}
+				alice.Do("toggle Extended", "call ExtendedMenu.ToggleChampionship");
+				alice.Expect("screen MainMenu");
+				// No other champion yet: the lobby says so.
+				alice.Do("call MainMenu.GoToLobby");
+				Assert.Contains("nextButton [button, not interactable]", alice.Expect("No online friends found"));
+				oscar.Do("toggle Extended", "call ExtendedMenu.ToggleChampionship");
+				oscar.Expect("screen MainMenu");
 				// Oscar is no friend of Alice's: the lobby lists him as a champion-mode player.
 				alice.Expect("friends[0]/nameText \"Oscar Olsen\"");
 				alice.Do("call LobbyMenu.friends[0].Challenge");
