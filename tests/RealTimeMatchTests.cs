@@ -61,6 +61,15 @@ namespace SolneVo.Tests
 			h.Do("game status " + status);
 		}
 
+		// A rematch waits till both hosts are back in the lobby: till then an invite is refused.
+		static void BackInLobby(int times, params Host[] hosts)
+		{
+			foreach (Host h in hosts)
+			{
+				h.Printed("Joined room The Lobby", times);
+			}
+		}
+
 		[Fact]
 		public void LobbyShowsOnlineFriendsInPagesAndRefreshes()
 		{
@@ -139,7 +148,7 @@ namespace SolneVo.Tests
 				Assert.Contains("Reward Points: 250", alice.Expect("Cash Won: $5.00"));
 				Assert.Contains("playerPlace [image secondPlaceSprite]", bob.Expect("competitorScore \"5\""));
 				alice.Expect("cashText \"$45\"");
-				bob.Printed("Joined room The Lobby", 2);
+				BackInLobby(2, alice, bob);
 				bob.Expect("matchPointsText \"2700\"");
 
 				// A paid tie: the balance after the fee, then the refunded one the bottom bar shows.
@@ -221,7 +230,7 @@ namespace SolneVo.Tests
 				alice.Expect("Forfeit!");
 				bob.Expect("The other player forfeit the game so you win!\\nCash Won: $1.00");
 
-				bob.Printed("Joined room The Lobby", 2);
+				BackInLobby(2, alice, bob);
 				bob.Do("press playAgainButton", "press OnlinePrize0");
 				alice.Expect("a Practice match!");
 				Accept(bob, alice);
@@ -250,7 +259,7 @@ namespace SolneVo.Tests
 				string[] results = { "Practice Won!", "Draw! Fee Refunded.", "Error happened!" };
 				for (int i = 0; i < 3; i++)
 				{
-					alice.Printed("Joined room The Lobby", 2 + i);
+					BackInLobby(2 + i, alice, bob);
 					alice.Do("press playAgainButton", "press OnlinePrize" + (i == 1 ? "1" : "0"));
 					bob.Expect("Alice Archer challenges you");
 					Accept(alice, bob);
