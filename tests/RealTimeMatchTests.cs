@@ -53,11 +53,12 @@ namespace SolneVo.Tests
 			invitee.Expect("Playing");
 		}
 
-		// The n-th status goes out once the host's own "start" updates are back (one resets "finished").
-		static void Declare(Host h, string status, int n)
+		// The n-th status goes out once the host's own "start" updates are back (one resets "finished"):
+		// its own n-th sync is back, not counting the other host's.
+		static void Declare(Host h, string name, string status, int n)
 		{
 			h.Do("game custom sync " + n);
-			h.Printed("PM:c_u\n", n);
+			h.Printed(name + " sent me this PM:c_u\n", n);
 			h.Do("game status " + status);
 		}
 
@@ -249,7 +250,7 @@ namespace SolneVo.Tests
 			{
 				Challenge(alice, bob, "2", "Bob Baker", "5", "a $5 match!");
 				Accept(alice, bob);
-				Declare(bob, "CompetitorWon", 1);
+				Declare(bob, "Bob Baker", "CompetitorWon", 1);
 				alice.Printed("PM:I confirm loss");
 				Assert.Contains("place [image firstPlaceSprite]", alice.Expect("Cash Won: $5.00"));
 				bob.Expect("playerPlace [image secondPlaceSprite]");
@@ -263,7 +264,7 @@ namespace SolneVo.Tests
 					alice.Do("press playAgainButton", "press OnlinePrize" + (i == 1 ? "1" : "0"));
 					bob.Expect("Alice Archer challenges you");
 					Accept(alice, bob);
-					Declare(alice, statuses[i], i + 1);
+					Declare(alice, "Alice Archer", statuses[i], i + 1);
 					alice.Expect(results[i]);
 				}
 				bob.Expect("Error happened!\\nFee Refunded");
