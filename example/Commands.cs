@@ -496,6 +496,7 @@ namespace SolneVo.Example
 			if (type == typeof(int)) return int.Parse(text);
 			if (type == typeof(float)) return float.Parse(text);
 			if (type == typeof(bool)) return bool.Parse(text);
+			if (type == typeof(Vector3)) { float[] v = text.Split(' ').Select(float.Parse).ToArray(); return new Vector3(v[0], v[1], v[2]); }
 			if (type.IsEnum) return Enum.Parse(type, text, true);
 			if (type == typeof(GameObject)) return FindObject(text, near);
 			if (typeof(Component).IsAssignableFrom(type))

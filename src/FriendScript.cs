@@ -82,6 +82,7 @@ namespace SolneVo
 
 		public void SendFriendRequest()
 		{
+			Friend friend = this.friend;
 			SDK_Manager.Instance.GetComponent<SendFriendRequest>().Execute(friend.member_id, (bool success, string error) =>
 			{
 				if (!string.IsNullOrEmpty(error))

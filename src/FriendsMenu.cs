@@ -34,6 +34,11 @@ namespace SolneVo
         [SerializeField]
         private int currentPage;
 
+        /// <summary>
+        /// The page the rows show; a failed page request goes back to it.
+        /// </summary>
+        private int shownPage;
+
         [SerializeField]
         private Button nextButton;
 
@@ -100,7 +105,7 @@ namespace SolneVo
             subMenu = FriendsSubMenu.List;
             HideAllFriends();
 
-            currentPage = 1;
+            currentPage = shownPage = 1;
 
             searchStatus.gameObject.SetActive(true);
             searchStatus.text = "Getting Your friends...";
@@ -122,6 +127,7 @@ namespace SolneVo
             if (success)
             {
                 nextPage = next_friends;
+                shownPage = currentPage;
                 CheckButtonsVisibility(false);
                 HideAllFriends();
                 if (friendsFound.Length == 0)
@@ -139,6 +145,13 @@ namespace SolneVo
                 }
                 // _totalFriends is shown as it arrives, e.g. "12" becomes "12 Friends".
                 this.totalFriends.text = "" + _totalFriends + " Friends";
+            }
+            else
+            {
+                // On a failure _totalFriends holds the error.
+                Alerts.GenericMessage(_totalFriends);
+                currentPage = shownPage;
+                CheckButtonsVisibility(false);
             }
         }
 
@@ -194,6 +207,7 @@ namespace SolneVo
             if (success)
             {
                 nextPage = next_friends;
+                shownPage = currentPage;
                 CheckButtonsVisibility(false);
                 HideAllFriends();
                 if (friendsFound.Length == 0)
@@ -213,6 +227,9 @@ namespace SolneVo
             else
             {
                 Alerts.GenericMessage(error);
+                currentPage = shownPage;
+                CheckButtonsVisibility(false);
+                searchStatus.gameObject.SetActive(false);
             }
         }
 
@@ -285,7 +302,7 @@ namespace SolneVo
                         HideAllFriends();
                         searchStatus.gameObject.SetActive(true);
                         searchStatus.text = "Getting Your friends...";
-                        currentPage = 1;
+                        currentPage = shownPage = 1;
                         SDK_Manager.Instance.GetComponent<GetFriends>().Execute(
                             1,
                             friends.Length,
@@ -473,7 +490,7 @@ namespace SolneVo
                 subMenu = FriendsSubMenu.Add;
             }
 
-            currentPage = 1;
+            currentPage = shownPage = 1;
             // Labels must match exactly. Any other text keeps the previous searchBy.
             switch (dropMenu.text)
             {

@@ -143,13 +143,13 @@ namespace SolneVo
 			solneVoGame = MenuManager.Instance.game as ISolneVoGame;
 
 			List<UserVariable> vars = new List<UserVariable> {
-				new SFSUserVariable ("ping", 0)
+				new SFSUserVariable ("type", "ping"), new SFSUserVariable ("ping", 0)
 			};
 			ping = new SetUserVariablesRequest (vars);
 
 			CodeStage.AntiCheat.Detectors.SpeedHackDetector.StartDetection (() => {
 				_PlayerCheat = true;
-				if (!CompetitorMemberID.Equals (0) && IsConnected) {
+				if (!CompetitorMemberID.Equals (0) && IsOnline (CompetitorMemberID.ToString ())) {
 					smartFox.Send (new PrivateMessageRequest ("I cheat", smartFox.UserManager.GetUserByName (CompetitorMemberID.ToString ()).Id));
 				}
 				Alerts.GenericMessage ("Speed Hack detected!");
@@ -244,7 +244,7 @@ namespace SolneVo
 										solneVoGame.MultiplayerEnded ();
 									} else if (sendFinishedTimer < 0) {
 										sendFinishedTimer = 1;
-										GameUpdate (_PlayerScore, playerFinishedGame);
+										smartFox.Send (new SetUserVariablesRequest (new List<UserVariable> { new SFSUserVariable ("type", "update"), new SFSUserVariable ("score", _PlayerScore), new SFSUserVariable ("finished", playerFinishedGame) }));
 									}
 									checkingAllPlayersFinishedTimer -= Time.deltaTime;
 									sendFinishedTimer -= Time.deltaTime;
@@ -413,6 +413,12 @@ namespace SolneVo
 			}
 			canAcceptChallenge = false;
 			invitee = smartFox.UserManager.GetUserByName (mid);
+			if (invitee == null) {
+				Alerts.Instance.requestSentMsg.transform.parent.gameObject.SetActive(false);
+				Alerts.GenericMessage ("Something went wrong, please try again");
+				ResetFlags ();
+				return;
+			}
 
 			sentInvitation = new SFSObject ();
 			sentInvitation.PutInt ("prize", SDK_Manager.Instance.currentPrizeValue);
@@ -525,6 +531,12 @@ namespace SolneVo
 			ResetFlags ();
 			canAcceptChallenge = false;
 			invitee = smartFox.UserManager.GetUserByName (mid);
+			if (invitee == null) {
+				Alerts.Instance.requestSentMsg.transform.parent.gameObject.SetActive(false);
+				Alerts.GenericMessage ("Something went wrong, please try again");
+				ResetFlags ();
+				return;
+			}
 			sentInvitation = new SFSObject ();
 			sentInvitation.PutInt ("prize", SDK_Manager.Instance.currentPrizeValue);
 			sentInvitation.PutUtfString ("inviter", SDK_Manager.Instance.memberID.ToString ());
@@ -1318,6 +1330,10 @@ namespace SolneVo
 					Alerts.Instance.MyFriendCantReceiveOnlineChallenge ();
 					break;
 				case "modify":
+					if (gameStarted) {
+						smartFox.Send (new PrivateMessageRequest ("Can't receive Challenge", sender.Id));
+						break;
+					}
 					ResetFlags ();
 					ISFSObject invite = (ISFSObject)evt.Params ["data"];
 					switch (SDK_Manager.Instance.region) {
@@ -1416,10 +1432,14 @@ namespace SolneVo
 					NotificationsMenu_CD.Instance.LoadRequests ();
 					break;
 				case "surrender":
+					if (sender != currentCompetitor)
+						break;
 					_CompetitorSurrendered = true;
 					StartCheckingAllPlayersFinished ();
 					break;
 				case "match error":
+					if (sender != currentCompetitor)
+						break;
 					_MatchError = true;
 					solneVoGame.MultiplayerEnded ();
 					break;

@@ -325,8 +325,7 @@ namespace SolneVo
                 }
                 else
                 {
-                    // This free-match draw shows the same text as the error case.
-                    cash.text = "Error happened!\nFee Refunded";
+                    cash.text = "Draw!\nFee Refunded";
                 }
                 SDK_Manager.Instance.GetComponent<ChallengeTournamentRefund>().Execute(MultiplayerManager.TournamentID, TournamentWinnerResult);
             }
@@ -446,17 +445,20 @@ namespace SolneVo
                         CompetitorWon();
                     }
 
-                    // This adds the same amount as rewardPts: 50 per prize unit, or 1 for free
-                    // matches. A tie skips this, so ties earn no points.
+                    // The same amount as rewardPts: 50 per prize unit, or 1 for free matches. The
+                    // winner was credited in PlayerWon, so only the loser is credited here. A tie
+                    // skips this, so ties earn no points.
                     if (SDK_Manager.Instance.currentPrizeValue > 0)
                     {
                         rewardPoints.text = "Reward Points: " + (SDK_Manager.Instance.currentPrizeValue * 50);
-                        SDK_Manager.Instance.rewardPoints += (SDK_Manager.Instance.currentPrizeValue * 50);
+                        if (MultiplayerManager.PlayerScore < MultiplayerManager.CompetitorScore)
+                            SDK_Manager.Instance.rewardPoints += (SDK_Manager.Instance.currentPrizeValue * 50);
                     }
                     else
                     {
                         rewardPoints.text = "Reward Points: 1";
-                        SDK_Manager.Instance.rewardPoints += 1;
+                        if (MultiplayerManager.PlayerScore < MultiplayerManager.CompetitorScore)
+                            SDK_Manager.Instance.rewardPoints += 1;
                     }
                 }
             }

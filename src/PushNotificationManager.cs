@@ -44,21 +44,23 @@ namespace SolneVo {
 		private IEnumerator ShowNotification() {
 			float duration = 0.5f;
 			float startTime = Time.time;
-			while (!notificationPanel.localPosition.Equals(visiblePosition)) {
-				// Lerp clamps t to 1, so after 0.5 s the position equals visiblePosition exactly
-				// and the exact Equals check ends the loop.
+			while (Time.time - startTime < duration) {
+				// The slide takes duration seconds; Lerp at t = 1 may miss visiblePosition by
+				// rounding, so the panel is then set there exactly.
 				notificationPanel.localPosition = Vector3.Lerp(hiddenPosition, visiblePosition, (Time.time - startTime) / duration);
 				yield return null;
 			}
+			notificationPanel.localPosition = visiblePosition;
 
 			// The panel holds at visiblePosition for visibleTime seconds of scaled game time.
 			yield return new WaitForSeconds(visibleTime);
 
 			startTime = Time.time;
-			while (!notificationPanel.localPosition.Equals(hiddenPosition)) {
+			while (Time.time - startTime < duration) {
 				notificationPanel.localPosition = Vector3.Lerp(visiblePosition, hiddenPosition, (Time.time - startTime) / duration);
 				yield return null;
 			}
+			notificationPanel.localPosition = hiddenPosition;
 
 			// Hide only after the slide-out reaches hiddenPosition.
 			notificationPanel.gameObject.SetActive(false);

@@ -27,7 +27,7 @@ namespace SolneVo
             }
             // Every enable resets to the Friends tab and asks for as many entries as there are
             // rows.
-            SDK_Manager.Instance.GetComponent<ChallengeTournamentTopWinnerFriends>().Execute(prefabs.Length, GotRankings);
+            SDK_Manager.Instance.GetComponent<ChallengeTournamentTopWinnerFriends>().Execute(prefabs.Length, (r, e) => { if (subMenu == RankingsSubMenu.Friends) GotRankings(r, e); });
         }
 
 
@@ -82,7 +82,7 @@ namespace SolneVo
                         {
                             prefabs[i].gameObject.SetActive(false);
                         }
-                        SDK_Manager.Instance.GetComponent<ChallengeTournamentTopWinnerFriends>().Execute(prefabs.Length, GotRankings);
+                        SDK_Manager.Instance.GetComponent<ChallengeTournamentTopWinnerFriends>().Execute(prefabs.Length, (r, e) => { if (subMenu == RankingsSubMenu.Friends) GotRankings(r, e); });
                         break;
                     case "Global":
                         subMenu = RankingsSubMenu.Global;
@@ -90,7 +90,7 @@ namespace SolneVo
                         {
                             prefabs[i].gameObject.SetActive(false);
                         }
-                        SDK_Manager.Instance.GetComponent<ChallengeTournamentTopWinners>().Execute(prefabs.Length, GotRankings);
+                        SDK_Manager.Instance.GetComponent<ChallengeTournamentTopWinners>().Execute(prefabs.Length, (r, e) => { if (subMenu == RankingsSubMenu.Global) GotRankings(r, e); });
                         break;
                     default:
                         break;

@@ -83,7 +83,7 @@ namespace SolneVo
         public void OnRegister()
         {
             SDK_Manager gctrl = SDK_Manager.Instance;
-            if (!String.IsNullOrEmpty(emailInput.text) && !String.IsNullOrEmpty(passwordInput.text) && !String.IsNullOrEmpty(passwordConfirmInput.text))
+            if (!String.IsNullOrEmpty(emailInput.text.Trim()) && !String.IsNullOrEmpty(passwordInput.text.Trim()) && !String.IsNullOrEmpty(passwordConfirmInput.text.Trim()))
             {
                 // Trimmed values are written back to the fields, so the checks and the request use
                 // exactly what the player sees.

@@ -30,6 +30,14 @@ namespace SolneVo.Tests
 				Assert.Contains("nextButton [button]", screen);
 				Assert.Contains("previousButton [button, not interactable]", screen);
 
+				// A failed page request says why and leaves the shown page and its buttons.
+				alice.Do("set SDK_Manager.sessionID expired", "press nextButton");
+				screen = alice.Expect("genericText \"Invalid session\"");
+				Assert.Contains("friends[7]/nameText \"Ivan Ivanov\"", screen);
+				Assert.Contains("nextButton [button]", screen);
+				Assert.Contains("previousButton [button, not interactable]", screen);
+				alice.Do("press OK", "set SDK_Manager.sessionID " + server.SessionOf("alice"));
+
 				alice.Do("press nextButton");
 				screen = alice.Expect("friends[1]/nameText \"Mallory Moneyless\"");
 				Assert.Contains("friends[0]/nameText \"Judy Jones\"", screen);
@@ -82,6 +90,11 @@ namespace SolneVo.Tests
 				Assert.DoesNotContain("sendFriendRequestBtn", screen);
 				oscar.Do("press OK", "call FriendsMenu.friends[0].SendFriendRequest");
 				oscar.Expect("genericText \"Friend Request already sent\"");
+				// The row is hidden before the answer comes.
+				oscar.Do("press OK");
+				Search(oscar, "PUBLIC DISPLAY NAME", "hart", "friends[0]/nameText \"Heidi Hart\"");
+				oscar.Do("call FriendsMenu.friends[0].SendFriendRequest", "toggle Tabs/List");
+				oscar.Expect("genericText \"Friend Request sent to Heidi Hart\"");
 			}
 		}
 

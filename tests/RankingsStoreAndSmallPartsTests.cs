@@ -132,7 +132,8 @@ namespace SolneVo.Tests
 			using (Host host = new Host(server))
 			{
 				Assert.DoesNotContain("push panel:", host.Expect("screen MainMenu"));
-				host.Do("push Bob challenged you");
+				// A visible position that a + (b - a) misses by rounding.
+				host.Do("set PushNotificationManager.visiblePosition 0 0.1 0", "push Bob challenged you");
 				Assert.Contains("message \"Bob challenged you\"", host.Expect("push panel:"));
 				host.Do("wait 6");
 				Assert.DoesNotContain("push panel:", host.Show());

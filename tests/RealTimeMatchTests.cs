@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net.Sockets;
+using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -24,13 +25,30 @@ namespace SolneVo.Tests
 			}
 		}
 
-		// Each ping re-sends the user variables and the SDK re-reads a stale "type" (a "reset" frees a
-		// busy host): a long ping keeps the checks exact.
+		// A member's bare SmartFox login in "The Lobby", named as the SDK reads it: sends private messages
+		// to the users who were in the lobby when it joined (by member id).
+		static System.Action<string, string, string> Stranger(StubServer server, int id)
+		{
+			TcpClient c = new TcpClient("127.0.0.1", server.sfsPort);
+			present.Add(c);
+			StreamReader r = new StreamReader(c.GetStream());
+			StreamWriter w = new StreamWriter(c.GetStream()) { AutoFlush = true };
+			w.WriteLine("{\"t\":\"login\",\"user\":\"" + id + "\",\"zone\":\"SolneVo\"}");
+			w.WriteLine("{\"t\":\"setVars\",\"vars\":[{\"n\":\"name\",\"t\":\"s\",\"v\":\"Stranger\"},{\"n\":\"avatar\",\"t\":\"s\",\"v\":\"\"}]}");
+			w.WriteLine("{\"t\":\"join\",\"room\":\"The Lobby\"}");
+			JsonNode m;
+			while ((string)(m = JsonNode.Parse(r.ReadLine()))["t"] != "roomJoin")
+			{
+			}
+			JsonArray users = m["room"]["users"].AsArray();
+			return (member, message, data) => w.WriteLine(new JsonObject { ["t"] = "pm", ["message"] = message, ["data"] = JsonNode.Parse(data),
+				["to"] = (int)users.First(u => (string)u["name"] == member)["id"] }.ToJsonString());
+		}
+
 		static Host Player(StubServer server, string name, string options = "")
 		{
 			Host h = new Host(server, null, options);
 			h.LogIn(name);
-			h.Do("set MultiplayerManager.pingTime 600");
 			return h;
 		}
 
@@ -186,6 +204,8 @@ namespace SolneVo.Tests
 				bob.Do("press OK");
 
 				Challenge(carol, alice, "1", "Alice Archer", null, "Carol Chen challenges you to a Practice match!");
+				alice.Do("set MultiplayerManager.pingTime 0.1", "wait 1");
+				alice.Show();
 				bob.Do("call LobbyMenu.ChallengeFriend 1 Alice Archer", "press OnlinePrize1");
 				bob.Expect("Alice Archer can't receive your challenge right now");
 				alice.Do("press Refuse");
@@ -219,8 +239,15 @@ namespace SolneVo.Tests
 			using (Host alice = Player(server, "alice"))
 			using (Host bob = Player(server, "bob"))
 			{
+				System.Action<string, string, string> dave = Stranger(server, 4);
 				Challenge(alice, bob, "2", "Bob Baker", "1", "a $1 match!");
 				Accept(alice, bob);
+				// Only the opponent ends the match; an invite mid-match is refused.
+				dave("1", "surrender", "[]");
+				dave("1", "match error", "[]");
+				dave("1", "modify", "[{\"n\":\"prize\",\"t\":\"i\",\"v\":0},{\"n\":\"name\",\"t\":\"s\",\"v\":\"Stranger\"}]");
+				alice.Printed("Stranger sent me this PM:modify");
+				Assert.DoesNotContain("challenges you", alice.Show());
 				alice.Do("escape");
 				alice.Expect("pausePopup");
 				alice.Do("press Continue", "game score 2");

@@ -35,23 +35,11 @@ namespace UnityEngine
 			get { return new Vector3(0f, 0f, 1f); }
 		}
 
-		// t is clamped to [0, 1]; at 1 the result is exactly b.
+		// t is clamped to [0, 1]; as in Unity, the result at 1 is a + (b - a), which rounding may leave off b.
 		public static Vector3 Lerp(Vector3 a, Vector3 b, float t)
 		{
-			if (t >= 1f)
-			{
-				return b;
-			}
-			if (t < 0f)
-			{
-				t = 0f;
-			}
+			t = t < 0f ? 0f : t > 1f ? 1f : t;
 			return new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t);
-		}
-
-		public bool Equals(Vector3 other)
-		{
-			return x == other.x && y == other.y && z == other.z;
 		}
 	}
 
