@@ -506,7 +506,8 @@ namespace SolneVo
 
 		public void CancelChallengeRequest(){
 			if (!string.IsNullOrEmpty (Alerts.Instance.selectedOnlineFriendMid)) {
-				smartFox.Send (new PrivateMessageRequest ("Cancel Challenge", smartFox.UserManager.GetUserByName (Alerts.Instance.selectedOnlineFriendMid).Id));
+				if (IsOnline (Alerts.Instance.selectedOnlineFriendMid))
+					smartFox.Send (new PrivateMessageRequest ("Cancel Challenge", smartFox.UserManager.GetUserByName (Alerts.Instance.selectedOnlineFriendMid).Id));
 			} else {
 				Alerts.GenericMessage ("Something went wrong, please try again");
 				Alerts.Error ("selectedOnlineFriendMid is null!");
