@@ -169,6 +169,8 @@ namespace SolneVo.Tests
 				host.Do("press adButton");
 				host.Printed("[Ad] shown");
 				Assert.DoesNotContain("adButton [", host.Show());
+				// The results rejoin the lobby a moment later; a match started before that ends as single player.
+				host.Printed("Joined room The Lobby", 2);
 
 				host.Do("toggle Extended", "call ExtendedMenu.ToggleChampionship");
 				host.Expect("screen MainMenu");

@@ -94,6 +94,7 @@ namespace SolneVo.Tests
 				Assert.Contains("historyRows[0]/youWon [image youLost]", alice.Expect("historyRows[0]/playerName \"Bob Baker\""));
 
 				// A zero score: the fee goes back.
+				alice.Printed("Joined room The Lobby", 2);
 				PlaySmartMatch(alice, 5, 0);
 				screen = alice.Expect("Error happened! Fee Refunded.");
 				Assert.Contains("Previous balance: 2400, current balance: 2700", screen);
