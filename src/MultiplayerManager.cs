@@ -1349,7 +1349,7 @@ namespace SolneVo
 							Alerts.Instance.OnlineChallengereceived (SDK_Manager.Instance.currentPrizeValue, receivedInvitation.GetUtfString ("name"), sender.GetVariable ("avatar").GetStringValue ());
 						}
 						break;
-					case 2:
+					case SDK_Manager.Regions.MENA:
 						canAcceptChallenge = false;
 						receivedInvitation = invite;
 						inviter = sender;
@@ -1376,7 +1376,7 @@ namespace SolneVo
 								Alerts.Instance.OnlineChallengereceived (SDK_Manager.Instance.currentPrizeValue, receivedInvitation.GetUtfString ("name"), sender.GetVariable ("avatar").GetStringValue ());
 							}
 							break;
-						case 2:
+						case SDK_Manager.Regions.MENA:
 							canAcceptChallenge = false;
 							receivedInvitation = invite1;
 							inviter = sender;

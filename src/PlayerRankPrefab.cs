@@ -28,8 +28,8 @@ namespace SolneVo
             });
             nameText.text = playerRank.name;
 
-            // Winnings are shown only when region equals 2, and left blank otherwise.
-            if (SDK_Manager.Instance.region == 2)
+            // Winnings are shown only in the MENA region, and left blank otherwise.
+            if (SDK_Manager.Instance.region == SDK_Manager.Regions.MENA)
                 winnings.text = "$" + playerRank.winnings;
             else
                 winnings.text = string.Empty;

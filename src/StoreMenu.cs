@@ -162,7 +162,7 @@ namespace SolneVo
 			main.SetActive(true);
 			matchPoints.SetActive(false);
 			energyPoints.SetActive(false);
-			matchPointsButton.SetActive(SDK_Manager.Instance.region == 2);
+			matchPointsButton.SetActive(SDK_Manager.Instance.region == SDK_Manager.Regions.MENA);
 			energyPointsButton.SetActive(SDK_Manager.Instance.region == 1);
 			energyPointsButton.SetActive(false);
 			passwordPopup.SetActive(false);

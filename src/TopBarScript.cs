@@ -32,7 +32,7 @@ namespace SolneVo
 					MenuManager.Instance.SwitchTo(MenuManager.Instance.store);
 					break;
 				case "Rankings":
-					if(SDK_Manager.Instance.realRegion == 2)
+					if(SDK_Manager.Instance.realRegion == SDK_Manager.Regions.MENA)
 					{
 						MenuManager.Instance.SwitchTo(MenuManager.Instance.rankings);
 					}
