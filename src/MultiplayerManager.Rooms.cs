@@ -15,7 +15,7 @@ namespace SolneVo
 		void OnRoomCreated(BaseEvent evt)
 		{
 			// Every room added to the zone is announced; count only our own
-			UserVariable owner = (UserVariable)((Room)evt.Params["room"]).GetVariable("owner");
+			RoomVariable owner = ((Room)evt.Params["room"]).GetVariable("owner");
 			if (owner != null && owner.GetIntValue() == SDK_Manager.Instance.memberID)
 			{
 				createdRooms++;

@@ -565,7 +565,7 @@ namespace SolneVo
 		public void OnGetMatchedLater ()
 		{
 			if (!gameStarted) {
-				_BalanceBeforeMatch = (int)SDK_Manager.Instance.matchPoints;
+				_BalanceBeforeMatch = SDK_Manager.Instance.matchPoints;
 				canAcceptChallenge = false;
 				SDK_Manager.Instance.loading.SetActive (true);
 				if (string.IsNullOrEmpty (ChallengeRequestID)) {
@@ -595,7 +595,7 @@ namespace SolneVo
 			SDK_Manager.Debug ("Loading Game Scene, get matched later mode");
 			SDK_Manager.Instance.loading.SetActive (false);
 			UnityEngine.Random.seed = Seed;
-			_BalanceBeforeMatch = (int)SDK_Manager.Instance.matchPoints;
+			_BalanceBeforeMatch = SDK_Manager.Instance.matchPoints;
 			_PlayerScore = 0;
 			gameStarted = true;
 			canAcceptChallenge = true;
@@ -609,7 +609,7 @@ namespace SolneVo
 		private void LoadGameScene (Room room)
 		{
 			SDK_Manager.Debug ("Loading Game Scene, room name = " + room.Name);
-			_BalanceBeforeMatch = (int)SDK_Manager.Instance.matchPoints - SDK_Manager.Instance.currentPrizeValue * 60;
+			_BalanceBeforeMatch = SDK_Manager.Instance.matchPoints - SDK_Manager.Instance.currentPrizeValue * 60;
 			if (!gameStarted && room.UserCount > 1) {
 
 				SDK_Manager.Instance.loading.SetActive (true);
@@ -634,7 +634,7 @@ namespace SolneVo
 					}
 				}
 
-				if (((UserVariable)room.GetVariable ("owner")).GetIntValue ().Equals (SDK_Manager.Instance.memberID)) {
+				if (room.GetVariable ("owner").GetIntValue ().Equals (SDK_Manager.Instance.memberID)) {
 					_PlayerIsCreator = true;
 					SDK_Manager.Instance.GetComponent<ChallengeTournamentInitializeCompetitors> ().Execute (SDK_Manager.Instance.currentPrizeValue, new int[]{ _CompetitorMemberID }, (success, tournamentID, error) => {
 						if (!string.IsNullOrEmpty (error)) {
@@ -655,7 +655,7 @@ namespace SolneVo
 					_PlayerIsCreator = false;
 				}
 
-				UnityEngine.Random.seed = ((UserVariable)room.GetVariable ("seed")).GetIntValue ();
+				UnityEngine.Random.seed = room.GetVariable ("seed").GetIntValue ();
 				_Seed = UnityEngine.Random.seed;
 			}
 		}

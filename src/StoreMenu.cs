@@ -140,7 +140,7 @@ namespace SolneVo
 		{
 			ObscuredPrefs.SetInt("Time", serverSeconds);
 			currentSeconds = 0;
-			SDK_Manager.Instance.freePoints = (int)SDK_Manager.Instance.freePoints + 5;
+			SDK_Manager.Instance.freePoints = SDK_Manager.Instance.freePoints + 5;
 			SDK_Manager.Instance.SaveGamePoints(GamePointType.FreePlayPoints, 5);
 			energyFilledButton.SetActive(false);
 			BottomBarScript.Instance.ResetPoints();
