@@ -57,9 +57,9 @@ namespace SolneVo
 
 			// A prize of 0 or less means a practice match. Otherwise reward points are prize × 50,
 			// so a prize of 10 gives 500.
-			int price = int.Parse(history.prize);
-			if (price > 0)
-				rewardPoints.text = "Reward Points: " + (price * 50);
+			int prize = int.Parse(history.prize);
+			if (prize > 0)
+				rewardPoints.text = "Reward Points: " + (prize * 50);
 			else rewardPoints.text = "Reward Points: 1";
 			competitorName.text = history.competitor.name;
 
@@ -84,7 +84,7 @@ namespace SolneVo
 				place.sprite = firstPlaceSprite;
 				playerPlace.sprite = firstPlaceSprite;
 				competitorPlace.sprite = secondPlaceSprite;
-				if (price > 0)
+				if (prize > 0)
 					cash.text = "Won: $" + history.prize;
 				else cash.text = "Practice Won";
 			}
@@ -98,7 +98,7 @@ namespace SolneVo
 				place.sprite = secondPlaceSprite;
 				playerPlace.sprite = secondPlaceSprite;
 				competitorPlace.sprite = firstPlaceSprite;
-				if (price > 0)
+				if (prize > 0)
 					cash.text = "$" + history.prize;
 				else cash.text = "Practice";
 			}

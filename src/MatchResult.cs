@@ -55,7 +55,7 @@ namespace SolneVo
             rewardPoints.gameObject.SetActive(false);
 
             // prize is a string tier code; any unknown value, including null, falls to the
-            // practice images and "1 RP Won". RP is five times or fifty times the tier, e.g. "10"
+            // practice images and "1 RP Won". RP is fifty times the tier, e.g. "10"
             // gives 500 RP.
             switch(history.prize) {
                 case "1":

@@ -82,7 +82,7 @@ namespace SolneVo
 
         public void OnRegister()
         {
-            SDK_Manager gctrl = SDK_Manager.Instance;
+            SDK_Manager sdk = SDK_Manager.Instance;
             if (!String.IsNullOrEmpty(emailInput.text.Trim()) && !String.IsNullOrEmpty(passwordInput.text.Trim()) && !String.IsNullOrEmpty(passwordConfirmInput.text.Trim()))
             {
                 // Trimmed values are written back to the fields, so the checks and the request use
@@ -104,14 +104,14 @@ namespace SolneVo
                     return;
                 }
                 // The old session is cleared before the request is sent.
-                gctrl.sessionID = string.Empty;
-                gctrl.memberID = 0;
-                gctrl.loading.SetActive(true);
+                sdk.sessionID = string.Empty;
+                sdk.memberID = 0;
+                sdk.loading.SetActive(true);
 
                 SDK_Manager.Instance.GetComponent<RegisterDragon>().Execute(referrer, emailInput.text, passwordInput.text,
                 (success, error) =>
                 {
-                    gctrl.loading.SetActive(false);
+                    sdk.loading.SetActive(false);
                     if (!String.IsNullOrEmpty(error))
                     {
                         Alerts.GenericMessage(error);
